@@ -7,7 +7,6 @@ using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Essentials;
 using System.Net.Mail;
-using Evnenor.Ehsip.Dependencies;
 using Newtonsoft.Json;
 using Evnenor.MobileCore;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;

@@ -1,5 +1,6 @@
 using Evnenor.Ehsip.Localization;
 using Evnenor.Ehsip.Models;
+using Evnenor.MobileCore;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;

@@ -1,5 +1,4 @@
 using System;
-using Evnenor.Ehsip.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

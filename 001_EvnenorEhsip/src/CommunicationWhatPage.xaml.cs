@@ -6,7 +6,6 @@ using Evnenor.Ehsip.Controls;
 using Evnenor.Ehsip.Models;
 using Evnenor.Ehsip.Storage;
 using Evnenor.Ehsip.Tools;
-using MobileCore.Mvvm;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;

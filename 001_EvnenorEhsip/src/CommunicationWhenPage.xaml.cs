@@ -3,9 +3,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Evnenor.Ehsip.Models;
-using Evnenor.Ehsip.Pages.ViewModels;
 using Xamarin.Essentials;
-using Evnenor.MobileCore.Extensions;
 
 namespace Evnenor.Ehsip
 {

@@ -2,15 +2,11 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Evnenor.Ehsip.Controls;
 using Evnenor.MobileCore.Utility;
-using Evnenor.MobileCore.Services;
-using Evnenor.Ehsip.POCO;
-using Evnenor.MobileCore.Error;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Evnenor.MobileCore.Controls;
 using Evnenor.MobileCore;
-using Microsoft.WindowsAzure.MobileServices.Files.Metadata;
 using Evnenor.Ehsip.Models;
 
 namespace Evnenor.Ehsip

@@ -1,5 +1,4 @@
 using System;
-using Evnenor.Ehsip.Utility;
 using Evnenor.Ehsip.ViewModels;
 using Evnenor.Ehsip.Models;
 using Xamarin.Forms;

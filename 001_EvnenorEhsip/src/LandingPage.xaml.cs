@@ -4,7 +4,6 @@ using Evnenor.Ehsip.Controls;
 using Evnenor.Ehsip.Models;
 using Evnenor.Ehsip.Tools;
 using Evnenor.MobileCore;
-using Evnenor.MobileCore.Model;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

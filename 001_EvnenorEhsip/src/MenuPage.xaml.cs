@@ -5,7 +5,6 @@ using System;
 using Evnenor.Ehsip.Storage;
 using System.Collections.ObjectModel;
 using Evnenor.Ehsip.Models;
-using Evnenor.MobileCore.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,8 +1,5 @@
 using Evnenor.MobileCore;
-using Evnenor.Ehsip.Templates;
-using Evnenor.Ehsip.Templates.Controls;
 using Xamarin.Forms;
-using Evnenor.Ehsip.Templates.Helpers;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms.Xaml;
 using SkiaSharp;

@@ -1,5 +1,4 @@
 using Evnenor.Ehsip.Converters;
-using Evnenor.MobileCore.Views;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using SkiaSharp;

@@ -1,6 +1,5 @@
 using Evnenor.Ehsip.ViewModels;
 using Evnenor.MobileCore;
-using Evnenor.MobileCore.Services;
 using Evnenor.MobileCore.Utility;
 using System.ComponentModel;
 using Xamarin.Forms;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Evnenor.MobileCore;
-using Evnenor.Ehsip.Services;
-using Evnenor.Ehsip.Extensions;
 using static Evnenor.Ehsip.Models.Communication.CommunicationStatusKind;
 
 namespace Evnenor.Ehsip.Models

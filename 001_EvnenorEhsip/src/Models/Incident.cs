@@ -1,8 +1,6 @@
 using System;
 
 using Evnenor.MobileCore;
-using Evnenor.Ehsip.Services;
-using Evnenor.Ehsip.Extensions;
 
 namespace Evnenor.Ehsip.Models
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Evnenor.MobileCore;
-using Evnenor.Ehsip.Services;
-using Evnenor.Ehsip.Extensions;
 
 namespace Evnenor.Ehsip.Models
 {

@@ -1,4 +1,3 @@
-using Evnenor.Ehsip.Properties;
 using Evnenor.MobileCore;
 using System;
 using System.Threading.Tasks;

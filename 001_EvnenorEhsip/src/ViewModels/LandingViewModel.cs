@@ -1,5 +1,4 @@
 using Evnenor.Ehsip.Models;
-using Evnenor.Ehsip.Properties;
 using Evnenor.MobileCore;
 using System;
 using System.Collections.Generic;

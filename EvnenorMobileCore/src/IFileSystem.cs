@@ -1,0 +1,17 @@
+using System;
+
+namespace Evnenor.MobileCore
+{
+    /// <summary>
+    /// The app's private file storage, given by the platform.
+    /// </summary>
+    public interface IFileSystem
+    {
+        string PersonalFolderPath { get; }
+        void DeleteFile(string path);
+        bool FileExists(string path);
+        DateTime GetLastWriteTime(string path);
+        byte[] ReadFile(string path);
+        void SaveToFile(string path, byte[] data);
+    }
+}
