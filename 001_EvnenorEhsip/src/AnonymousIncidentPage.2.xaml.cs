@@ -38,7 +38,7 @@ namespace Evnenor.Ehsip {
 
             frame.Content = new Label
             {
-                FontFamily = (string)FindStaticResource("FontAwesome"),
+                FontFamily = (OnPlatform<string>)FindStaticResource("FontAwesome"),
                 HorizontalTextAlignment = TextAlignment.Center,
                 Text = "\uF067",
                 VerticalTextAlignment = TextAlignment.Center

@@ -16,18 +16,6 @@ namespace Evnenor.Ehsip
         private const string CheckedGlyph = "\uF046";
 
         /// <summary>
-        /// Looks in the page's own resources first and falls back to the application's, so a
-        /// page-level entry overrides an app-wide one of the same key. The fallback indexer throws
-        /// if neither dictionary has the key.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
-
-        /// <summary>
         /// Builds the template for one selectable entry: the checkbox glyph spans the first 35-unit
         /// row in a 40-unit column, and the name and description stack in the remaining width.
         /// </summary>
@@ -51,7 +39,7 @@ namespace Evnenor.Ehsip
             {
                 BackgroundColor = Color.Transparent,
                 BorderColor = Color.Transparent,
-                FontFamily = (string)FindResource("FontAwesome"),
+                FontFamily = (OnPlatform<string>)FindResource("FontAwesome"),
                 FontSize = FontTools.FontSizeMedium,
                 HorizontalOptions = LayoutOptions.Center,
                 InputTransparent = true,
@@ -108,7 +96,7 @@ namespace Evnenor.Ehsip
 
             var nameLabel = new Label
             {
-                FontFamily = (string)FindResource("OpenSansRegular"),
+                FontFamily = (OnPlatform<string>)FindResource("OpenSansRegular"),
                 FontSize = FontTools.FontSizeSmall,
                 HorizontalOptions = LayoutOptions.Start,
                 TextColor = Color.Black,

@@ -28,6 +28,9 @@ namespace Evnenor.Ehsip
         public AnonymousIncidentPage()
         {
             InitializeComponent();
+            incidentTypesList.GroupHeaderTemplate = new DataTemplate(CreateLongNameCell);
+            incidentTypesList.ItemTemplate = new DataTemplate(CreateEntityCell);
+            BindableLayout.SetItemTemplateSelector(attachments, new AttachmentTemplateSelector { NewAttachmentTemplate = new DataTemplate(CreateNewAttachmentItem), ImageAttachmentTemplate = new DataTemplate(CreateAttachmentItem) });
 
             submitReportView.AssignTapGesture(ReportButton_Clicked);
             discardReportView.AssignTapGesture(DiscardButton_Clicked);

@@ -105,7 +105,7 @@ namespace Evnenor.Ehsip
                     BackgroundColor = Color.Transparent,
                     BorderColor = Color.Transparent,
                     BorderRadius = 0,
-                    FontFamily = (string)this.FindStaticResource("FontAwesome"),
+                    FontFamily = (OnPlatform<string>)this.FindStaticResource("FontAwesome"),
                     FontSize = FontTools.FontSizeMedium,
                     HorizontalOptions = LayoutOptions.Center,
                     InputTransparent = true,
@@ -139,7 +139,7 @@ namespace Evnenor.Ehsip
 
                 var nameLabel = new Label
                 {
-                    FontFamily = (string)this.FindStaticResource("OpenSansRegular"),
+                    FontFamily = (OnPlatform<string>)this.FindStaticResource("OpenSansRegular"),
                     FontSize = FontTools.FontSizeSmall,
                     HorizontalOptions = LayoutOptions.Start,
                     TextColor = Color.Black,

@@ -7,12 +7,12 @@ using Xamarin.Forms.Xaml;
 
 namespace Evnenor.Ehsip
 {
-    [XamlFilePath("Pages/Communication/CommunicationMoreDetailsPage.xaml")]
     public partial class CommunicationMoreDetailsPage : CommunicationMoreDetailsPageBase
     {
         public CommunicationMoreDetailsPage()
         {
             InitializeComponent();
+            ehsStandardGroupList.ItemTemplate = CreateEhsStandardGroupTemplate();
 
             ehsStandardGroupList.ItemAppearing += (s, e) =>
             {
@@ -89,7 +89,7 @@ namespace Evnenor.Ehsip
             backButton.Clicked += BackButton_Clicked;
             previewButton.Clicked += PreviewButton_Clicked;
             saveDraftButton.Clicked += SaveDraftButton_Clicked;
-            selectEhsStandard.Clicked += SelectEhsStandard_Clicked;
+            selectEhsStandard.Clicked += ButtonSelectEhsStandard_Clicked;
         }
 
         protected override void OnAppearing()

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evnenor.Ehsip
 {
-	[XamlFilePath("Pages/Communication/CommunicationPreviewPage.xaml")]
 	public partial class CommunicationPreviewPage : CommunicationPreviewPageBase
     {
 		public CommunicationPreviewPage () {

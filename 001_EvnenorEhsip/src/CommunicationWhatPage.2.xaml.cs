@@ -17,9 +17,9 @@ namespace Evnenor.Ehsip
             string LookupResource(string key)
             {
                 if (Resources != null && Resources.TryGetValue(key, out var pageValue))
-                    return (string)pageValue;
+                    return (OnPlatform<string>)pageValue;
                 if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out var appValue))
-                    return (string)appValue;
+                    return (OnPlatform<string>)appValue;
                 return null;
             }
 

@@ -13,12 +13,12 @@ using Xamarin.Forms.Xaml;
 
 namespace Evnenor.Ehsip
 {
-    [XamlFilePath("Pages/Communication/CommunicationWhatPage.xaml")]
     public partial class CommunicationWhatPage : CommunicationWhatPageBase
     {
         public CommunicationWhatPage()
         {
             InitializeComponent();
+            concernsList.ItemTemplate = CreateConcernTemplate();
 
             concernsList.ItemAppearing += (s, e) =>
             {

@@ -6,7 +6,6 @@ namespace Evnenor.Ehsip
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlFilePath("Pages/Communication/CommunicationWherePage.xaml")]
     public partial class CommunicationWherePage : CommunicationWherePageBase
     {
         public CommunicationWherePage()

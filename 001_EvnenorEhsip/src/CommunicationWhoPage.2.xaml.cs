@@ -4,8 +4,6 @@ using Evnenor.Ehsip.Controls;
 using Evnenor.MobileCore.Utility;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using Evnenor.MobileCore.Controls;
 using Evnenor.MobileCore;
 using Evnenor.Ehsip.Models;
 
@@ -16,13 +14,17 @@ namespace Evnenor.Ehsip
         private const string RequiredAsterisk = "\uF069";
         private const string RequiredCircle = "\uF111";
 
+        private BindablePicker category;
+        private Entry categoryother;
+        private Button backButton, previewButton, saveDraftButton;
+
         /// <summary>
         /// Builds the whole page in code, so every style key used here must exist in page or
         /// application resources before construction.
         /// </summary>
         private void InitializeComponent()
         {
-            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
+            Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
 
             // Category
             category = new BindablePicker

@@ -5,7 +5,6 @@ using Evnenor.MobileCore;
 
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace Evnenor.Ehsip

@@ -1,4 +1,5 @@
 using Evnenor.MobileCore;
+using Xamarin.Forms;
 
 namespace Evnenor.Ehsip
 {
@@ -20,6 +21,21 @@ namespace Evnenor.Ehsip
         {
             get { return _isVisible; }
             set { SetPropertyChanged(ref _isVisible, value); }
+        }
+    }
+
+    /// <summary>
+    /// Picks the add tile for the AddNewPromptAttachment and an image tile for each image.
+    /// </summary>
+    public class AttachmentTemplateSelector : DataTemplateSelector
+    {
+        public DataTemplate NewAttachmentTemplate { get; set; }
+
+        public DataTemplate ImageAttachmentTemplate { get; set; }
+
+        protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
+        {
+            return item is AddNewPromptAttachment ? NewAttachmentTemplate : ImageAttachmentTemplate;
         }
     }
 }

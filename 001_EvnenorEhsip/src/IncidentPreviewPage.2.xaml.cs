@@ -8,10 +8,7 @@ namespace Evnenor.Ehsip
 {
     public partial class IncidentPreviewPage : IncidentPreviewPageBase
     {
-        public IncidentPreviewPage()
-        {
-            InitializeComponent();
-        }
+        private Button closePreviewButton;
 
         private void InitializeComponent()
         {

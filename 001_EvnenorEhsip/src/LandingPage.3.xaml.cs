@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evnenor.Ehsip
 {
-    [XamlFilePath("Pages/LandingPage.xaml")]
     public partial class LandingPage : LandingPageBase
     {
         /// <summary>

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evnenor.Ehsip
 {
-    [XamlFilePath("Pages/LandingPage.xaml")]
     public partial class LandingPage : LandingPageBase
     {
         private DashboardHeaderInfoView _view = null;
@@ -19,6 +18,11 @@ namespace Evnenor.Ehsip
             this.InitializeComponent();
 
             Title = StringResources.LP_Executive_Level;
+
+            // Item templates built in the page's pieces.
+            headerGrid.ItemTemplate = CreateHeaderMetricsTemplate();
+            BindableLayout.SetItemTemplate(complaintList, CreateComplaintTemplate());
+            BindableLayout.SetItemTemplate(incidentList, new DataTemplate(CreateDivisionItemView));
 
             // Assign binding events.
             aimDivisionList.SelectedIndexChanged += AimDivisionPicker_SelectedIndexChanged;

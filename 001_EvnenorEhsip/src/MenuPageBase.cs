@@ -1,4 +1,5 @@
 using Evnenor.MobileCore;
+using Evnenor.Ehsip.ViewModels;
 using Xamarin.Forms;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms.Xaml;

@@ -14,7 +14,7 @@ namespace Evnenor.Ehsip
 
             var frame = new Frame
             {
-                BorderColor = (Color)Resources["EditorFrameColor"],
+                BorderColor = (Color)FindResource("EditorFrameColor"),
                 CornerRadius = 0,
                 HasShadow = false,
                 Padding = new Thickness(0),
@@ -24,7 +24,7 @@ namespace Evnenor.Ehsip
                 },
                 Content = new Label
                 {
-                    FontFamily = (OnPlatform<string>)Resources["FontAwesome"],
+                    FontFamily = (OnPlatform<string>)FindResource("FontAwesome"),
                     HorizontalTextAlignment = TextAlignment.Center,
                     Text = "\uF067",
                     VerticalTextAlignment = TextAlignment.Center

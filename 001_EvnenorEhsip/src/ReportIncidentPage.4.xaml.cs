@@ -37,7 +37,7 @@ namespace Evnenor.Ehsip
                 BackgroundColor = Color.Transparent,
                 BorderColor = Color.Transparent,
                 BorderRadius = 0,
-                FontFamily = (string)FindResource("FontAwesome"),
+                FontFamily = (OnPlatform<string>)FindResource("FontAwesome"),
                 FontSize = FontTools.FontSizeMedium,
                 HorizontalOptions = LayoutOptions.Center,
                 InputTransparent = true,
@@ -89,7 +89,7 @@ namespace Evnenor.Ehsip
 
             var nameLabel = new Label
             {
-                FontFamily = (string)FindResource("OpenSansRegular"),
+                FontFamily = (OnPlatform<string>)FindResource("OpenSansRegular"),
                 FontSize = FontTools.FontSizeSmall,
                 HorizontalOptions = LayoutOptions.Start,
                 TextColor = Color.Black,
@@ -117,8 +117,8 @@ namespace Evnenor.Ehsip
 
         /// <summary>
         /// Looks in the page's own resources first, then in the application's resources. Returns
-        /// null when neither has the key, so the casts at the call sites yield a null font family
-        /// or style instead of throwing.
+        /// null when neither has the key, so the style cast at the call site yields a null style
+        /// instead of throwing; the fonts are OnPlatform&lt;string&gt; resources and must exist.
         /// </summary>
         private object FindResource(string key)
         {

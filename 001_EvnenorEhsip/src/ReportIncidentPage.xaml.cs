@@ -28,6 +28,8 @@ namespace Evnenor.Ehsip
 		public ReportIncidentPage() : base()
 		{
 			InitializeComponent();
+			incidentTypesList.ItemTemplate = new DataTemplate(CreateSelectableItemCell);
+			BindableLayout.SetItemTemplateSelector(attachments, new AttachmentTemplateSelector { NewAttachmentTemplate = new DataTemplate(LoadDataTemplate), ImageAttachmentTemplate = (DataTemplate)Resources["attachmentItemTemplate"] });
 			Title = StringResources.IR_Report_Incident;
 
 			submitReportView.AssignTapGesture(ReportButton_Clicked);
