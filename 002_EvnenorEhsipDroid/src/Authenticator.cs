@@ -5,6 +5,8 @@ using Evnenor.Ehsip.Models.Common;
 using Microsoft.WindowsAzure.MobileServices;
 using Android.Webkit;
 using Plugin.CurrentActivity;
+[assembly: Xamarin.Forms.Dependency(typeof(Evnenor.Ehsip.Droid.Authenticator))]
+
 namespace Evnenor.Ehsip.Droid
 {
 	public class Authenticator : IAuthenticator

@@ -1,4 +1,5 @@
 using System;
+using Evnenor.MobileCore;
 using Android.App;
 using Android.Content;
 using Android.Content.Res;
@@ -10,6 +11,8 @@ using Android.Widget;
 using Android.Util;
 
 using Xamarin.Forms;
+
+[assembly: Xamarin.Forms.Dependency(typeof(Evnenor.Ehsip.Droid.DeviceDetail))]
 
 namespace Evnenor.Ehsip.Droid
 {

@@ -1,8 +1,11 @@
 using System;
+using Evnenor.MobileCore;
 using System.IO;
 
 using Xamarin.Forms;
 
+
+[assembly: Xamarin.Forms.Dependency(typeof(Evnenor.Ehsip.Droid.FileSystem))]
 
 namespace Evnenor.Ehsip.Droid
 {

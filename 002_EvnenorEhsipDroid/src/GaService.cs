@@ -8,6 +8,8 @@ using Android.Views;
 using Android.Widget;
 using Android.Gms.Analytics;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Evnenor.Ehsip.Droid.GaService))]
+
 namespace Evnenor.Ehsip.Droid
 {
     public class GaService : IGaService

@@ -6,6 +6,8 @@ using System.Resources;
 using Java.Util;
 using Evnenor.Ehsip.Localization;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Evnenor.Ehsip.Droid.Localize))]
+
 namespace Evnenor.Ehsip.Droid
 {
     public class Localize : ILocalize

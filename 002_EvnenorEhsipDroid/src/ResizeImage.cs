@@ -2,6 +2,8 @@ using Android.Graphics;
 using System.IO;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Evnenor.Ehsip.Droid.ResizeImage))]
+
 namespace Evnenor.Ehsip.Droid
 {
     public class ResizeImage : IImageResizer

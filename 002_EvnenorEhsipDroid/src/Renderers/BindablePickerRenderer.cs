@@ -1,3 +1,5 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Evnenor.Ehsip.Controls.BindablePicker), typeof(Evnenor.Ehsip.Droid.Renderers.BindablePickerRenderer))]
+
 namespace Evnenor.Ehsip.Droid.Renderers
 {
     using System.ComponentModel;

@@ -1,0 +1,21 @@
+// Stand-in for Xamarin.Forms.ExportRendererAttribute (from the Android platform assembly): names the renderer class
+// for a view class; Forms.Init registers every one found in the loaded assemblies.
+
+using System;
+
+namespace Xamarin.Forms
+{
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class ExportRendererAttribute : HandlerAttribute
+    {
+        public ExportRendererAttribute(Type handler, Type target)
+            : base(handler, target)
+        {
+        }
+
+        public ExportRendererAttribute(Type handler, Type target, Type[] supportedVisuals)
+            : base(handler, target, supportedVisuals)
+        {
+        }
+    }
+}
