@@ -50,6 +50,8 @@ namespace Evnenor.Ehsip
                 StringResources.Culture = culture;
                 DependencyService.Get<ILocalize>().SetLocale(culture);
             }
+            // A refused session renewal leads back to the sign-in page.
+            MessagingCenter.Subscribe<Application>(this, AppMessaging.AuthenticationExpired, sender => Device.BeginInvokeOnMainThread(() => MainPage = new EntryPage()));
             MainPage = new EntryPage();
         }
 

@@ -1,0 +1,53 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.WindowsAzure.MobileServices;
+using Xunit;
+
+namespace Evnenor.Ehsip.Tests
+{
+    [Collection("App")]
+    public class SessionTests
+    {
+        readonly AppFixture _app;
+
+        public SessionTests(AppFixture app)
+        {
+            _app = app;
+        }
+
+        [Fact]
+        public async Task ALookupAnswersTheDataFilesActiveEntriesForTheLocale()
+        {
+            _app.SignIn();
+
+            var departments = await MobileApiContext.GetDepartmentsAsync(1033);
+
+            var expected = _app.Store.Data.Departments.Where(d => d.IsActive && d.LocaleId == 1033).Select(d => d.Name);
+            Assert.Equal(expected, departments.Select(d => d.Name));
+        }
+
+        [Fact]
+        public async Task ARefusedCallRenewsTheTokenAndIsMadeAgain()
+        {
+            _app.SignIn();
+            var token = App.MobileClient.CurrentUser.MobileServiceAuthenticationToken;
+            _app.Store.ExpireTokens();
+
+            var departments = await MobileApiContext.GetDepartmentsAsync(1033);
+
+            Assert.NotEmpty(departments);
+            Assert.NotEqual(token, App.MobileClient.CurrentUser.MobileServiceAuthenticationToken);
+        }
+
+        [Fact]
+        public async Task ARefusedRenewalLeadsBackToTheSignInPage()
+        {
+            Assert.DoesNotContain("== EntryPage ==", _app.SignIn());
+            _app.Store.RevokeTokens();
+
+            await Assert.ThrowsAsync<MobileServiceInvalidOperationException>(() => MobileApiContext.GetDepartmentsAsync(1033));
+
+            Assert.Contains("== EntryPage ==", _app.Host.Run("show"));
+        }
+    }
+}
