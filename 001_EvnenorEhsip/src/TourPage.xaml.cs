@@ -25,10 +25,8 @@ namespace Evnenor.Ehsip
 
         private async void ExitButton_Clicked(object sender, EventArgs e)
         {
-            // Assumes the tour was pushed modally; the popped page is then also removed from the
-            // navigation stack.
-            var oldPage = await Navigation.PopModalAsync();
-            Navigation.RemovePage(oldPage);
+            // Assumes the tour was pushed modally; popping it leaves it in no stack.
+            await Navigation.PopModalAsync();
         }
     }
 }

@@ -33,10 +33,12 @@ namespace Evnenor.Ehsip.Tests
         public AndroidHost.Host Host { get; }
 
         /// <summary>
-        /// Signs in from EntryPage as the user would.
+        /// Signs in from EntryPage as the user would, as the server's user of that id (default
+        /// the first user).
         /// </summary>
-        public string SignIn()
+        public string SignIn(string userId = "1")
         {
+            Server.Configuration["Backend:SignInUser"] = userId;
             Looper.MainLooper.Invoke(() => App.Current.MainPage = new EntryPage());
             return Host.Run("tap loginButton");
         }
