@@ -308,10 +308,8 @@ namespace Evnenor.Ehsip
 
         private async void ReportHeader_Clicked(object sender, EventArgs e)
         {
-            // Pops the modal and also removes the page returned by the pop from the navigation
-            // stack.
-            var page = await Navigation.PopModalAsync();
-            Navigation.RemovePage(page);
+            // Pops the modal; the popped page is then in no stack.
+            await Navigation.PopModalAsync();
         }
 
         private void DeleteAttachmentItem_Tapped(object sender, EventArgs e)
