@@ -109,22 +109,26 @@ namespace Evnenor.Ehsip.ViewModels
                     // if it matters.
                     ProjectRecords = MobileApiContext.Dashboard.GetProjectMetricDetailsAsync(localeId, ProjectIsCorporate).Result;
 
-                    AimDivisions = new List<Division>();
+                    // The lists are filled before they are handed to the pickers, which take
+                    // their items when the property changes.
+                    var aimDivisions = new List<Division>();
 
                     // One picker entry per record, in record order; two records with the same
                     // division name give two entries.
                     foreach (MaturityDivisionMetric aimData in AimRecords)
                     {
                         // A record whose Division is null throws here and ends the load.
-                        AimDivisions.Add(new Division { Name = aimData.Division.Name });
+                        aimDivisions.Add(new Division { Name = aimData.Division.Name });
                     }
+                    AimDivisions = aimDivisions;
 
-                    ProjectDivisions = new List<Division>();
+                    var projectDivisions = new List<Division>();
 
                     foreach (ProjectMetricDetail projectData in ProjectRecords)
                     {
-                        ProjectDivisions.Add(new Division { Name = projectData.Division.Name });
+                        projectDivisions.Add(new Division { Name = projectData.Division.Name });
                     }
+                    ProjectDivisions = projectDivisions;
 
                     AimMetricList = new List<MaturityDivisionMetric>();
                     // Starts unfiltered, holding every maturity record until a division is picked.
