@@ -66,7 +66,7 @@ namespace Backend
 
         /// <summary>The rows of a lookup in the caller's locale, inactive ones only when isActive=false was sent.</summary>
         static IEnumerable<T> Rows<T>(Call c, IEnumerable<T> table) where T : Entry =>
-            BackendData.ForLocale(table, c.Locale).Where(e => e.IsActive || !c.ActiveOnly).OrderBy(e => e.Id);
+            BackendData.ForLocale(table, c.Locale).Where(e => e.IsActive || !c.ActiveOnly);
 
         static List<object> Sites(Call c, bool activeOnly) =>
             BackendData.ForLocale(c.Data.Sites, c.Locale).Where(s => s.IsActive || !activeOnly).OrderBy(s => s.Id)
