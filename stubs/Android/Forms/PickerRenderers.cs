@@ -79,74 +79,68 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    public class DatePickerRenderer : ViewRenderer<DatePicker, EditText>
+    public class DatePickerRenderer : DateTimePickerRenderer<DatePicker>
     {
         public DatePickerRenderer(Context context)
-            : base(context)
+            : base(context, DatePicker.DateProperty, DatePicker.FormatProperty, DatePicker.TextColorProperty, DatePicker.FontSizeProperty)
         {
         }
 
-        protected override EditText CreateNativeControl() => new EditText(Context);
+        protected override string Text => Element.Date.ToString(string.IsNullOrEmpty(Element.Format) ? "d" : Element.Format);
 
-        protected override void OnElementChanged(ElementChangedEventArgs<DatePicker> e)
-        {
-            if (e.NewElement != null)
-            {
-                if (Control == null)
-                    SetNativeControl(CreateNativeControl());
-                UpdateDate();
-                UpdateTextColor();
-                UpdateFont();
-            }
-            base.OnElementChanged(e);
-        }
+        protected override Color TextColor => Element.TextColor;
 
-        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            base.OnElementPropertyChanged(sender, e);
-            if (e.PropertyName == DatePicker.DateProperty.PropertyName || e.PropertyName == DatePicker.FormatProperty.PropertyName)
-                UpdateDate();
-            else if (e.PropertyName == DatePicker.TextColorProperty.PropertyName)
-                UpdateTextColor();
-            else if (e.PropertyName == DatePicker.FontSizeProperty.PropertyName)
-                UpdateFont();
-        }
-
-        private void UpdateDate()
-        {
-            if (Control != null)
-                Control.Text = Element.Date.ToString(string.IsNullOrEmpty(Element.Format) ? "d" : Element.Format);
-        }
-
-        private void UpdateTextColor()
-        {
-            if (Control != null && !Element.TextColor.IsDefault)
-                Control.SetTextColor(Element.TextColor.ToAndroid());
-        }
-
-        private void UpdateFont()
-        {
-            if (Control != null && Element.FontSize > 0)
-                Control.SetTextSize(ComplexUnitType.Sp, (float)Element.FontSize);
-        }
+        protected override double FontSize => Element.FontSize;
     }
 
-    public class TimePickerRenderer : ViewRenderer<TimePicker, EditText>
+    public class TimePickerRenderer : DateTimePickerRenderer<TimePicker>
     {
         public TimePickerRenderer(Context context)
-            : base(context)
+            : base(context, TimePicker.TimeProperty, TimePicker.FormatProperty, TimePicker.TextColorProperty, TimePicker.FontSizeProperty)
         {
         }
 
+        protected override string Text => DateTime.Today.Add(Element.Time).ToString(string.IsNullOrEmpty(Element.Format) ? "t" : Element.Format);
+
+        protected override Color TextColor => Element.TextColor;
+
+        protected override double FontSize => Element.FontSize;
+    }
+
+    /// <summary>
+    /// What the date and time pickers' renderers share: the value as text in an EditText, with the element's text
+    /// colour and size, kept in step with the element's properties.
+    /// </summary>
+    public abstract class DateTimePickerRenderer<TPicker> : ViewRenderer<TPicker, EditText> where TPicker : View
+    {
+        private readonly BindableProperty valueProperty, formatProperty, textColorProperty, fontSizeProperty;
+
+        protected DateTimePickerRenderer(Context context, BindableProperty valueProperty, BindableProperty formatProperty,
+            BindableProperty textColorProperty, BindableProperty fontSizeProperty)
+            : base(context)
+        {
+            this.valueProperty = valueProperty;
+            this.formatProperty = formatProperty;
+            this.textColorProperty = textColorProperty;
+            this.fontSizeProperty = fontSizeProperty;
+        }
+
+        /// <summary>The element's value as shown.</summary>
+        protected abstract string Text { get; }
+
+        protected abstract Color TextColor { get; }
+
+        protected abstract double FontSize { get; }
+
         protected override EditText CreateNativeControl() => new EditText(Context);
 
-        protected override void OnElementChanged(ElementChangedEventArgs<TimePicker> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<TPicker> e)
         {
             if (e.NewElement != null)
             {
                 if (Control == null)
                     SetNativeControl(CreateNativeControl());
-                UpdateTime();
+                UpdateText();
                 UpdateTextColor();
                 UpdateFont();
             }
@@ -156,30 +150,30 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             base.OnElementPropertyChanged(sender, e);
-            if (e.PropertyName == TimePicker.TimeProperty.PropertyName || e.PropertyName == TimePicker.FormatProperty.PropertyName)
-                UpdateTime();
-            else if (e.PropertyName == TimePicker.TextColorProperty.PropertyName)
+            if (e.PropertyName == valueProperty.PropertyName || e.PropertyName == formatProperty.PropertyName)
+                UpdateText();
+            else if (e.PropertyName == textColorProperty.PropertyName)
                 UpdateTextColor();
-            else if (e.PropertyName == TimePicker.FontSizeProperty.PropertyName)
+            else if (e.PropertyName == fontSizeProperty.PropertyName)
                 UpdateFont();
         }
 
-        private void UpdateTime()
+        private void UpdateText()
         {
             if (Control != null)
-                Control.Text = DateTime.Today.Add(Element.Time).ToString(string.IsNullOrEmpty(Element.Format) ? "t" : Element.Format);
+                Control.Text = Text;
         }
 
         private void UpdateTextColor()
         {
-            if (Control != null && !Element.TextColor.IsDefault)
-                Control.SetTextColor(Element.TextColor.ToAndroid());
+            if (Control != null && !TextColor.IsDefault)
+                Control.SetTextColor(TextColor.ToAndroid());
         }
 
         private void UpdateFont()
         {
-            if (Control != null && Element.FontSize > 0)
-                Control.SetTextSize(ComplexUnitType.Sp, (float)Element.FontSize);
+            if (Control != null && FontSize > 0)
+                Control.SetTextSize(ComplexUnitType.Sp, (float)FontSize);
         }
     }
 
