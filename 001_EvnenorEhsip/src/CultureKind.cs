@@ -16,13 +16,13 @@ namespace Evnenor.Ehsip
         id_ID = 1057,
         it_IT = 1040,
         ja_JP = 1041,
-        ms_MY = 1086,
+        ms = 1086,
         pl_PL = 1045,
         pt_BR = 1046,
         ru_RU = 1049,
         uk_UA = 1058,
         vi_VN = 1066,
-        zh_CN = 2052,
-        zh_TW = 1028
+        zh_Hans = 2052,
+        zh_CHT = 1028
     }
 }

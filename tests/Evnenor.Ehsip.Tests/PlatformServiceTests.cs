@@ -60,21 +60,30 @@ namespace Evnenor.Ehsip.Tests
         }
 
         [Theory]
-        [InlineData("ms-MY", "ms")]
-        [InlineData("id-ID", "id-ID")]
-        [InlineData("zh-Hant-TW", "zh-Hans")]
-        [InlineData("fr-FR", "fr-FR")]
-        public void LocalizeMapsTheAndroidLocaleToADotnetCulture(string deviceCulture, string expected)
+        [InlineData("ms-MY", "ms", 1086)]
+        [InlineData("id-ID", "id-ID", 1057)]
+        [InlineData("zh-TW", "zh-CHT", 1028)]
+        [InlineData("zh-CN", "zh-Hans", 2052)]
+        [InlineData("zh-Hant-TW", "zh-Hans", 2052)]
+        [InlineData("fr-FR", "fr-FR", 1036)]
+        public void LocalizeMapsTheAndroidLocaleToADotnetCultureAndItsLocaleId(string deviceCulture, string expected, short localeId)
         {
             var before = CultureInfo.CurrentCulture;
+            var beforeUI = CultureInfo.CurrentUICulture;
             CultureInfo.CurrentCulture = new CultureInfo(deviceCulture);
             try
             {
-                Assert.Equal(expected, ((ILocalize)new Localize()).GetCurrentCultureInfo().Name);
+                var localize = (ILocalize)new Localize();
+                var culture = localize.GetCurrentCultureInfo();
+                localize.SetLocale(culture);
+
+                Assert.Equal(expected, culture.Name);
+                Assert.Equal(localeId, App.DeviceLocaleId);
             }
             finally
             {
                 CultureInfo.CurrentCulture = before;
+                CultureInfo.CurrentUICulture = beforeUI;
             }
         }
 
