@@ -56,6 +56,7 @@ namespace Evnenor.Ehsip.ViewModels
         async void LogOut()
         {
             await EntityManager.ClearEntity<MobileServiceUser>();
+            App.Authenticator.ClearCookies();
             App.Current.MainPage = new EntryPage();
         }
     }
