@@ -6,6 +6,7 @@ using System.Linq;
 using Xamarin.Forms;
 using Evnenor.Ehsip.Models;
 using Evnenor.Ehsip.Storage;
+using Xamarin.Essentials;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using Newtonsoft.Json;
