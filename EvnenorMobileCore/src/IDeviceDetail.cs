@@ -5,13 +5,6 @@ namespace Evnenor.MobileCore
     /// </summary>
     public interface IDeviceDetail
     {
-        double Density { get; }
-        int ScreenWidth { get; }
-        int ScreenHeight { get; }
-        string Manufacturer { get; }
-        string OperatingSystem { get; }
-        string HardwareVersion { get; }
-        string FirmwareVersion { get; }
         string AppVersion { get; }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace Evnenor.MobileCore
 {
     /// <summary>
@@ -10,7 +8,6 @@ namespace Evnenor.MobileCore
         string PersonalFolderPath { get; }
         void DeleteFile(string path);
         bool FileExists(string path);
-        DateTime GetLastWriteTime(string path);
         byte[] ReadFile(string path);
         void SaveToFile(string path, byte[] data);
     }
