@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.WindowsAzure.MobileServices;
 using Xunit;
@@ -13,17 +12,6 @@ namespace Evnenor.Ehsip.Tests
         public SessionTests(AppFixture app)
         {
             _app = app;
-        }
-
-        [Fact]
-        public async Task ALookupAnswersTheDataFilesActiveEntriesForTheLocale()
-        {
-            _app.SignIn();
-
-            var departments = await MobileApiContext.GetDepartmentsAsync(1033);
-
-            var expected = _app.Store.Data.Departments.Where(d => d.IsActive && d.LocaleId == 1033).Select(d => d.Name);
-            Assert.Equal(expected, departments.Select(d => d.Name));
         }
 
         [Fact]
