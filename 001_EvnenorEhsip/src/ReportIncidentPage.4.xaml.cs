@@ -1,6 +1,7 @@
 using Evnenor.Ehsip.ViewModels;
 using Evnenor.MobileCore;
 using Evnenor.MobileCore.Utility;
+using SkiaSharp.Views.Forms;
 using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -128,6 +129,73 @@ namespace Evnenor.Ehsip
             if (appResources != null && appResources.TryGetValue(key, out value))
                 return value;
             return null;
+        }
+        private DataTemplate CreateAttachmentItemTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                Grid attachmentItemGrid = new Grid
+                {
+                    ColumnSpacing = 0,
+                    RowSpacing = 0
+                };
+
+                VisualElement attachmentsElement = this.FindByName<VisualElement>("attachments");
+                // Height and width are both bound to the attachments container width divided by
+                // attachmentsPerRow, which keeps each tile square. For example, a width of 300
+                // with 3 per row gives 100×100 tiles.
+                attachmentItemGrid.SetBinding(VisualElement.HeightRequestProperty, new Binding("Width", BindingMode.Default, (IValueConverter)this.FindResource("divideConverter"), this.FindResource("attachmentsPerRow"), null, attachmentsElement));
+                attachmentItemGrid.SetBinding(VisualElement.WidthRequestProperty, new Binding("Width", BindingMode.Default, (IValueConverter)this.FindResource("divideConverter"), this.FindResource("attachmentsPerRow"), null, attachmentsElement));
+
+                Image attachmentImage = new Image
+                {
+                    Aspect = Aspect.AspectFill
+                };
+                attachmentImage.SetBinding(Image.SourceProperty, "Source");
+                attachmentItemGrid.Children.Add(attachmentImage);
+
+                SKCanvasView deleteIcon = new SKCanvasView
+                {
+                    HeightRequest = 15,
+                    HorizontalOptions = LayoutOptions.End,
+                    Margin = new Thickness(0, 5, 5, 0),
+                    VerticalOptions = LayoutOptions.Start,
+                    WidthRequest = 15
+                };
+                deleteIcon.PaintSurface += DeleteAttachmentIcon_PaintSurface;
+
+                TapGestureRecognizer deleteTapGesture = new TapGestureRecognizer();
+                deleteTapGesture.Tapped += DeleteAttachmentItem_Tapped;
+                deleteIcon.GestureRecognizers.Add(deleteTapGesture);
+                attachmentItemGrid.Children.Add(deleteIcon);
+
+                return attachmentItemGrid;
+            });
+        }
+        private DataTemplate CreateLongNameItemTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                Label longNameLabel = new Label
+                {
+                    Style = (Style)this.FindResource("LabelStyle")
+                };
+                longNameLabel.SetBinding(Label.TextProperty, "LongName");
+
+                StackLayout longNameLayout = new StackLayout
+                {
+                    VerticalOptions = LayoutOptions.FillAndExpand,
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    Padding = new Thickness(0, 10, 0, 10)
+                };
+                longNameLayout.Children.Add(longNameLabel);
+
+                return new ViewCell
+                {
+                    Height = 30,
+                    View = longNameLayout
+                };
+            });
         }
     }
 

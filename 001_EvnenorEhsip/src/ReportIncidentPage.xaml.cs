@@ -29,7 +29,8 @@ namespace Evnenor.Ehsip
 		{
 			InitializeComponent();
 			incidentTypesList.ItemTemplate = new DataTemplate(CreateSelectableItemCell);
-			BindableLayout.SetItemTemplateSelector(attachments, new AttachmentTemplateSelector { NewAttachmentTemplate = new DataTemplate(LoadDataTemplate), ImageAttachmentTemplate = (DataTemplate)Resources["attachmentItemTemplate"] });
+			incidentTypesList.GroupHeaderTemplate = CreateLongNameItemTemplate();
+			BindableLayout.SetItemTemplateSelector(attachments, new AttachmentTemplateSelector { NewAttachmentTemplate = new DataTemplate(LoadDataTemplate), ImageAttachmentTemplate = CreateAttachmentItemTemplate() });
 			Title = StringResources.IR_Report_Incident;
 
 			submitReportView.AssignTapGesture(ReportButton_Clicked);
