@@ -16,9 +16,9 @@ namespace Evnenor.Ehsip
         {
             _tabs = new[]
             {
-                CreateTab("newTab", "New", "RibbonGreen", 0),
-                CreateTab("overdueTab", "Overdue", "RibbonRed", 1),
-                CreateTab("unassignedTab", "Unassigned", "RibbonBlue", 2)
+                CreateTab("newTab", StringResources.New, "RibbonGreen", 0),
+                CreateTab("overdueTab", StringResources.Overdue, "RibbonRed", 1),
+                CreateTab("unassignedTab", StringResources.Unassigned, "RibbonBlue", 2)
             };
 
             var grid = new Grid { ColumnSpacing = 0, HeightRequest = 40 };

@@ -36,7 +36,7 @@ namespace Evnenor.Ehsip.ViewModels
             MenuLinks.Add(new MenuLink { Title = StringResources.Reported_Incidents, FaIcon = "\uf015", TargetType = typeof(HomePage) });
             MenuLinks.Add(new MenuLink { Title = StringResources.IR_Report_Incident, FaIcon = "\uf071", TargetType = typeof(ReportIncidentPage) });
             MenuLinks.Add(new MenuLink { Title = StringResources.Communication_Complaint, FaIcon = "\uf0e6", TargetType = typeof(CommunicationMenuPage) });
-            MenuLinks.Add(new MenuLink { Title = "Log Out", FaIcon = "\uf08b", ClickAction = LogOut });
+            MenuLinks.Add(new MenuLink { Title = StringResources.Log_Out, FaIcon = "\uf08b", ClickAction = LogOut });
             return Task.CompletedTask;
         }
 
