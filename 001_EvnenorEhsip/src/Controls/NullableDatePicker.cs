@@ -16,12 +16,12 @@ namespace Evnenor.Ehsip.Controls
             BindableProperty.Create(nameof(NullableDate), typeof(DateTime?), typeof(NullableDatePicker), null, BindingMode.TwoWay,
                 propertyChanged: (b, o, n) => ((NullableDatePicker)b).UpdateDate());
 
-        readonly string dateFormat;
-        bool updatingDate;
+        readonly string _dateFormat;
+        bool _updatingDate;
 
         public NullableDatePicker()
         {
-            dateFormat = Format;
+            _dateFormat = Format;
             UpdateDate();
         }
 
@@ -35,7 +35,7 @@ namespace Evnenor.Ehsip.Controls
         {
             base.OnPropertyChanged(propertyName);
 
-            if (propertyName == DateProperty.PropertyName && !updatingDate)
+            if (propertyName == DateProperty.PropertyName && !_updatingDate)
                 NullableDate = Date;
         }
 
@@ -43,10 +43,10 @@ namespace Evnenor.Ehsip.Controls
         {
             if (NullableDate.HasValue)
             {
-                updatingDate = true;
+                _updatingDate = true;
                 Date = NullableDate.Value;
-                updatingDate = false;
-                Format = dateFormat;
+                _updatingDate = false;
+                Format = _dateFormat;
             }
             else
             {
