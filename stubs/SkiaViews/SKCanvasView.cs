@@ -1,5 +1,5 @@
-// Stand-in for SkiaSharp.Views.Forms (SKCanvasView, SKPaintSurfaceEventArgs): a Forms view whose
-// InvalidateSurface draws on a real SkiaSharp surface of the view's size by raising PaintSurface.
+// Stand-in for SkiaSharp.Views.Forms (SKCanvasView, SKPaintSurfaceEventArgs): a Forms view that draws on a real
+// SkiaSharp surface of its size by raising PaintSurface when it is laid out at a size and on InvalidateSurface.
 
 using System;
 using SkiaSharp;
@@ -38,6 +38,13 @@ namespace SkiaSharp.Views.Forms
                 PaintSurface?.Invoke(this, new SKPaintSurfaceEventArgs(surface, info));
                 surface.Canvas.Flush();
             }
+        }
+
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+            if (width > 0 && height > 0)
+                InvalidateSurface();
         }
 
         private static int PixelSize(double laidOut, double requested)
