@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Android.App;
+using SkiaSharp;
 using Xunit;
 
 namespace Evnenor.Ehsip.Tests
@@ -45,7 +46,7 @@ namespace Evnenor.Ehsip.Tests
         [Fact]
         public void AGoodReportReachesTheServerInTheBackgroundWithItsPhotoAndItsFileIsDeleted()
         {
-            var photo = UsePhoto();
+            UsePhoto(2000, 1200);
             var form = OpenForm();
             _app.Host.Run("tap " + AddTile(form));
             _app.Host.Run("answer Camera");
@@ -61,7 +62,7 @@ namespace Evnenor.Ehsip.Tests
             var stored = WaitFor(() => _app.Store.Reports.FirstOrDefault(r => r.Description == "Oil on the floor by dock 3"));
             Assert.Equal(2, stored.SiteId);
             Assert.Equal("Dock 3", stored.LocationDetails);
-            Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(photo)), stored.Attachments.Single());
+            Assert.Equal(new SKSizeI(1280, 768), SKBitmap.DecodeBounds(Convert.FromBase64String(stored.Attachments.Single())).Size);
             Assert.Empty(Directory.GetFiles(Path.Combine(_app.Home, "Documents", "IncidentReports", "Anonymous")));
             Assert.Contains(NotificationManager.FromContext(Application.Context).ActiveNotifications.Values, n => n.Title == StringResources.IR_Report_Incident);
         }
@@ -132,12 +133,12 @@ namespace Evnenor.Ehsip.Tests
         /// <summary>
         /// The picture the device's camera and gallery give.
         /// </summary>
-        string UsePhoto()
+        void UsePhoto(int width = 1, int height = 1)
         {
             var photo = Path.Combine(_app.Home, "photo.png");
-            File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAQAAAC1HAwCAAAAC0lEQVR42mNkYAAAAAYAAjCB0C8AAAAASUVORK5CYII="));
+            using (var bitmap = new SKBitmap(width, height))
+                File.WriteAllBytes(photo, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
             Environment.SetEnvironmentVariable("EHSIP_PHOTO", photo);
-            return photo;
         }
 
         static string AddTile(string screen)
