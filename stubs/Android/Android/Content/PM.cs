@@ -1,7 +1,10 @@
 // Stand-in for android.content.pm (Android.Content.PM): the package manager answering for the one app package
-// (name and version settable), and the enums the manifest attributes and permission results use.
+// (name and version from the app's AndroidManifest.xml beside the program), and the enums the manifest attributes
+// and permission results use.
 
 using System;
+using System.IO;
+using System.Xml.Linq;
 
 namespace Android.Content.PM
 {
@@ -9,11 +12,15 @@ namespace Android.Content.PM
     {
         internal static readonly PackageManager Instance = new PackageManager();
 
-        /// <summary>The app's package name (Context.PackageName).</summary>
-        public static string AppPackageName { get; set; } = "com.evnenor.ehsip";
+        private static readonly Lazy<XElement> Manifest = new Lazy<XElement>(() =>
+            XElement.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")));
 
-        /// <summary>The app's version name (PackageInfo.VersionName).</summary>
-        public static string AppVersionName { get; set; } = "1.0.0";
+        /// <summary>The app's package name (Context.PackageName): the manifest's package.</summary>
+        public static string AppPackageName => (string)Manifest.Value.Attribute("package");
+
+        /// <summary>The app's version name (PackageInfo.VersionName): the manifest's android:versionName.</summary>
+        public static string AppVersionName =>
+            (string)Manifest.Value.Attribute(XNamespace.Get("http://schemas.android.com/apk/res/android") + "versionName");
 
         /// <summary>Only the app's own package is installed here; any other name throws NameNotFoundException.</summary>
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
