@@ -8,6 +8,7 @@ using Evnenor.Ehsip.Droid;
 using Evnenor.Ehsip.Localization;
 using Evnenor.Ehsip.Models;
 using Evnenor.Ehsip.Storage;
+using Evnenor.MobileCore.Controls;
 using SkiaSharp;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -112,6 +113,32 @@ namespace Evnenor.Ehsip.Tests
             Looper.MainLooper.Invoke(() => picker.SelectedIndex = 1);
 
             Assert.Equal(Color.Black.ToAndroid().ToArgb(), renderer.Control.CurrentTextColor);
+        }
+
+        [Fact]
+        public void GradientLayoutRendererPaintsTheBackgroundFromTheStartColourToTheEndColour()
+        {
+            var layout = new GradientLayout { StartColor = Color.Red, EndColor = Color.Blue };
+            var view = Looper.MainLooper.Invoke(() =>
+            {
+                var r = Platform.CreateRendererWithContext(layout, Android.App.Application.Context);
+                layout.Layout(new Rectangle(0, 0, 100, 20));
+                return r.View;
+            });
+
+            using (var bitmap = new SKBitmap(view.Width, view.Height))
+            {
+                Looper.MainLooper.Invoke(() =>
+                {
+                    using (var canvas = new SKCanvas(bitmap))
+                        view.Draw(new Android.Graphics.Canvas(canvas));
+                });
+
+                var start = bitmap.GetPixel(0, 0);
+                var end = bitmap.GetPixel(view.Width - 1, 0);
+                Assert.True(start.Red > 250 && start.Blue < 5, "starts red: " + start);
+                Assert.True(end.Blue > 250 && end.Red < 5, "ends blue: " + end);
+            }
         }
     }
 }
