@@ -46,7 +46,7 @@ namespace Evnenor.Ehsip.Tests
         [Fact]
         public void AGoodReportReachesTheServerInTheBackgroundWithItsPhotoAndItsFileIsDeleted()
         {
-            UsePhoto(2000, 1200);
+            UsePhoto(_app, 2000, 1200);
             var form = OpenForm();
             _app.Host.Run("tap " + AddTile(form));
             _app.Host.Run("answer Camera");
@@ -111,7 +111,7 @@ namespace Evnenor.Ehsip.Tests
         [Fact]
         public void PhotosAddTilesUpToTenAndTheDeleteIconRemovesOne()
         {
-            UsePhoto();
+            UsePhoto(_app);
             var form = OpenForm();
             var addTile = AddTile(form);
 
@@ -133,15 +133,15 @@ namespace Evnenor.Ehsip.Tests
         /// <summary>
         /// The picture the device's camera and gallery give.
         /// </summary>
-        void UsePhoto(int width = 1, int height = 1)
+        internal static void UsePhoto(AppFixture app, int width = 1, int height = 1)
         {
-            var photo = Path.Combine(_app.Home, "photo.png");
+            var photo = Path.Combine(app.Home, "photo.png");
             using (var bitmap = new SKBitmap(width, height))
                 File.WriteAllBytes(photo, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
             Environment.SetEnvironmentVariable("EHSIP_PHOTO", photo);
         }
 
-        static string AddTile(string screen)
+        internal static string AddTile(string screen)
         {
             var lines = screen.Split('\n');
             var attachments = Array.FindIndex(lines, l => l.Contains("attachments FlexLayout"));

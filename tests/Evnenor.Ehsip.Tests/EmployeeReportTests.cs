@@ -32,6 +32,13 @@ namespace Evnenor.Ehsip.Tests
             _app.Host.Run("type locationDetail Press line 2");
             _app.Host.Run("type description Guard missing on press 2");
             _app.Host.Run("row incidentTypesList 1");
+            AnonymousReportTests.UsePhoto(_app);
+            var addTile = AnonymousReportTests.AddTile(form);
+            _app.Host.Run("tap " + addTile);
+            _app.Host.Run("answer Camera");
+            _app.Host.Run("tap " + addTile);
+            var photos = _app.Host.Run("answer \"Photo Library\"");
+            _app.Host.Run("tap " + photos.Split('\n').First(l => l.Contains("SKCanvasView [tap]")).Trim().Split(' ')[0]);
 
             Assert.Contains("Your incident report was submitted successfully.", _app.Host.Run("tap submitReportView"));
             Assert.Contains("page 1 of stack: HomePage", _app.Host.Run("answer OK"));
@@ -41,6 +48,7 @@ namespace Evnenor.Ehsip.Tests
                 stored = _app.Store.Reports.FirstOrDefault(r => r.Description == "Guard missing on press 2");
             Assert.Equal(1, stored.ReporterUserId);
             Assert.Equal(2, stored.SiteId);
+            Assert.Single(stored.Attachments);
             Assert.Contains(NotificationManager.FromContext(Application.Context).ActiveNotifications.Values, n => n.BigText != null && n.BigText.Contains(stored.PrefixId));
             Assert.Empty(Directory.GetFiles(Path.Combine(_app.Home, "Documents", "IncidentReports", "Employee")));
         }
