@@ -1,6 +1,7 @@
 // Stand-in for the dialogs the Android platform shows for Page.DisplayAlert, DisplayActionSheet and DisplayPromptAsync
 // (it listens for the "Xamarin.SendAlert", "Xamarin.ShowActionSheet" and "Xamarin.SendPrompt" messages): each becomes
 // a pending dialog on the screen until a button is chosen (Answer) or Back dismisses it; then the page's task completes.
+// A page not shown (popped, say) is not in the activity's context: its dialog is dropped and its task never completes.
 
 using System;
 using System.Collections;
@@ -79,8 +80,11 @@ namespace Xamarin.Forms.Platform.Android
     public sealed class DialogQueue : IReadOnlyList<PendingDialog>, IDisposable
     {
         private readonly List<PendingDialog> dialogs = new List<PendingDialog>();
-        internal DialogQueue()
+        private readonly Func<Page, bool> shows;
+
+        internal DialogQueue(Func<Page, bool> shows)
         {
+            this.shows = shows;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, OnAlert);
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, OnActionSheet);
             MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, OnPrompt);
@@ -111,6 +115,8 @@ namespace Xamarin.Forms.Platform.Android
 
         private void Add(PendingDialog dialog)
         {
+            if (!shows(dialog.Page))
+                return;
             dialogs.Add(dialog);
             Shown?.Invoke(this, dialog);
         }

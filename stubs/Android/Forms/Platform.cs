@@ -43,7 +43,7 @@ namespace Xamarin.Forms.Platform.Android
         internal Platform(Context context)
         {
             this.context = context ?? throw new ArgumentNullException(nameof(context));
-            Dialogs = new DialogQueue();
+            Dialogs = new DialogQueue(page => new[] { Page }.Concat(modalStack).Any(root => Tree(root).Contains(page)));
         }
 
         /// <summary>The platform of the activity on screen (the one resumed last), or null.</summary>
