@@ -332,8 +332,6 @@ namespace AndroidHost
                 if (taps.Count == 0)
                     continue;
                 var chosen = taps.Where(t => twice ? t.NumberOfTapsRequired == 2 : t.NumberOfTapsRequired <= 1).ToList();
-                if (chosen.Count == 0)
-                    chosen = taps;
                 EnsureEnabled(view);
                 foreach (var tap in chosen)
                     tap.SendTapped(view);
