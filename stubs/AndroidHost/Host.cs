@@ -63,9 +63,6 @@ namespace AndroidHost
         /// <summary>True once quit ran (or the app has no activity left).</summary>
         public bool IsClosed { get; private set; }
 
-        /// <summary>The screen printed last.</summary>
-        public Screen LastScreen => last;
-
         /// <summary>The Forms platform of the activity on screen (null before MainActivity loads the app).</summary>
         public Platform Platform => (ActivityHost.Current as FormsAppCompatActivity)?.Platform;
 

@@ -1,6 +1,6 @@
 // Stand-in for the server's executive dashboard APIs: widget configuration, header metrics and their per-division
 // countdowns, and the maturity, complaint, incident and project figures per division, from data.json in the locale
-// asked for. Only users with the executive view may ask.
+// asked for.
 
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +15,6 @@ namespace Backend
             // widgetLevel: which dashboard (4 = executive); answers the widgets configured for it.
             r.Map("POST", "WidgetConfigurationGet", Caller.User, c =>
             {
-                Executive(c);
                 int level = c.Int("widgetLevel").Value;
                 var site = BackendData.Find(c.Data.Sites, c.User.DefaultSiteId, c.Locale);
                 return new
@@ -30,7 +29,6 @@ namespace Backend
             // Latest fiscal year first; each metric carries its fiscal year.
             r.Map("POST", "HeaderMetricDetailListGet", Caller.User, c =>
             {
-                Executive(c);
                 return BackendData.ForLocale(c.Data.HeaderMetrics, c.Locale, h => h.FiscalYear).OrderByDescending(h => h.FiscalYear)
                     .Select(h => new
                     {
@@ -42,7 +40,6 @@ namespace Backend
             // itemId: a header metric's Id; fiscalYear; either may be "" (no filter).
             r.Map("POST", "HeaderCountDownGet", Caller.User, c =>
             {
-                Executive(c);
                 int? item = c.Int("itemId", false), year = c.Int("fiscalYear", false);
                 return c.Data.HeaderCountDowns.Where(d => (item == null || d.Id == item) && (year == null || d.FiscalYear == year))
                     .Select(d => new { d.Id, d.FiscalYear, d.Value, Division = c.Data.Division(d.DivisionId, c.Locale) }).ToList();
@@ -67,15 +64,8 @@ namespace Backend
             });
         }
 
-        static void Executive(Call c)
-        {
-            if (!c.User.IsExecutiveViewAuthorized)
-                throw new ApiError(403, "The dashboard is for users with the executive view.");
-        }
-
         static List<object> PerDivision(Call c, IEnumerable<DivisionMetricsEntry> rows, System.Func<DivisionMetricsEntry, object, string, object> shape)
         {
-            Executive(c);
             return BackendData.ForLocale(rows, c.Locale, m => m.DivisionId).OrderBy(m => m.DivisionId)
                 .Select(m => shape(m, c.Data.Division(m.DivisionId, c.Locale),
                     BackendData.Find(c.Data.Divisions, m.DivisionId, c.Locale)?.ColorCode)).ToList();

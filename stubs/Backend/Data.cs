@@ -138,12 +138,8 @@ namespace Backend
 
         public static BackendData Load(string path)
         {
-            var data = JsonConvert.DeserializeObject<BackendData>(File.ReadAllText(path))
+            return JsonConvert.DeserializeObject<BackendData>(File.ReadAllText(path))
                 ?? throw new InvalidDataException(path + " holds no data.");
-            // The app's pickers put placeholders at id 0 (and, for sites, 1 = "don't know"), so real ids start above them.
-            if (data.Sites.Any(s => s.Id < 2))
-                throw new InvalidDataException(path + ": site ids start at 2.");
-            return data;
         }
 
         /// <summary>

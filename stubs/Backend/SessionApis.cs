@@ -47,10 +47,7 @@ namespace Backend
             // clientOffset: whole minutes east of UTC; answered with an empty body.
             r.Map("POST", "ClientTimeZonePost", Caller.User, c =>
             {
-                int minutes = c.Int("clientOffset").Value;
-                if (Math.Abs(minutes) > 14 * 60)
-                    throw new ApiError(400, "clientOffset is not a UTC offset in minutes.");
-                c.Store.SetClientOffset(c.User.Id, minutes);
+                c.Store.SetClientOffset(c.User.Id, c.Int("clientOffset").Value);
                 return Call.Empty;
             });
 

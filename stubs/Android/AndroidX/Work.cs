@@ -41,8 +41,6 @@ namespace AndroidX.Work
 
             public static Result InvokeFailure() => new Outcome("Failure");
 
-            public static Result InvokeRetry() => new Outcome("Retry");
-
             private sealed class Outcome : Result
             {
                 private readonly string name;

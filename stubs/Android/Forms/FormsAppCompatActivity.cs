@@ -36,8 +36,6 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>The layout id of the toolbar (recorded only: there is no action bar to inflate it into).</summary>
         public static int ToolbarResource { get; set; }
 
-        public static int TabLayoutResource { get; set; }
-
         /// <summary>The platform showing this activity's application, once LoadApplication ran.</summary>
         public Platform Platform => platform;
 

@@ -1,5 +1,5 @@
-// Stand-in for Google Play services Analytics (Android.Gms.Analytics): the tracker keeps its settings and the hits it
-// sends (measurement-protocol keys: &t, &ec, &ea, &el, &exd, &exf, &cd) and prints each: "[analytics] t=event ec=… ea=…".
+// Stand-in for Google Play services Analytics (Android.Gms.Analytics): the tracker prints each hit it sends
+// (measurement-protocol keys: &t, &ec, &ea, &el, &exd, &exf, &cd): "[analytics] t=event ec=… ea=…".
 
 using System;
 using System.Collections.Generic;
@@ -31,7 +31,6 @@ namespace Android.Gms.Analytics
     public sealed partial class Tracker : Java.Lang.Object
     {
         private readonly object gate = new object();
-        private readonly List<IDictionary<string, string>> hits = new List<IDictionary<string, string>>();
         private string screenName;
 
         internal Tracker(string trackingId)
@@ -41,27 +40,17 @@ namespace Android.Gms.Analytics
 
         public string TrackingId { get; }
 
-        public bool ExceptionReportingEnabled { get; private set; }
-
-        public bool AdvertisingIdCollectionEnabled { get; private set; }
-
-        public bool AutoActivityTrackingEnabled { get; private set; }
-
-        /// <summary>The hits sent so far, each with the tracker's screen name (&amp;cd) when one was set.</summary>
-        public IReadOnlyList<IDictionary<string, string>> SentHits
+        public void EnableExceptionReporting(bool enable)
         {
-            get
-            {
-                lock (gate)
-                    return hits.ToArray();
-            }
         }
 
-        public void EnableExceptionReporting(bool enable) => ExceptionReportingEnabled = enable;
+        public void EnableAdvertisingIdCollection(bool enable)
+        {
+        }
 
-        public void EnableAdvertisingIdCollection(bool enable) => AdvertisingIdCollectionEnabled = enable;
-
-        public void EnableAutoActivityTracking(bool enable) => AutoActivityTrackingEnabled = enable;
+        public void EnableAutoActivityTracking(bool enable)
+        {
+        }
 
         /// <summary>Kept on the tracker and added to every later hit.</summary>
         public void SetScreenName(string screenName)
@@ -77,7 +66,6 @@ namespace Android.Gms.Analytics
             {
                 if (screenName != null && !hit.ContainsKey("&cd"))
                     hit["&cd"] = screenName;
-                hits.Add(hit);
             }
             var ordered = hit.OrderBy(p => p.Key == "&t" ? 0 : 1).ThenBy(p => p.Key, StringComparer.Ordinal);
             Console.WriteLine("[analytics] " + string.Join(" ", ordered.Select(p => p.Key.TrimStart('&') + "=" + p.Value)));

@@ -1,13 +1,12 @@
 // Stand-in for the Azure Mobile Apps client's Android part (Microsoft.WindowsAzure.MobileServices): CurrentPlatform.Init
 // and LoginAsync(context, provider, parameters), which signs in through the backend's GET /.auth/login/<provider>
-// (no browser here) and makes the answer the client's CurrentUser; the session cookie goes to the web views' jar.
+// (no browser here) and makes the answer the client's CurrentUser.
 
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Android.Content;
-using Android.Webkit;
 using Newtonsoft.Json.Linq;
 
 namespace Microsoft.WindowsAzure.MobileServices
@@ -46,8 +45,6 @@ namespace Microsoft.WindowsAzure.MobileServices
 
             var user = new MobileServiceUser(userId) { MobileServiceAuthenticationToken = token };
             client.CurrentUser = user;
-            if (client is MobileServiceClient concrete)
-                CookieManager.Instance.SetCookie(concrete.MobileAppUri.AbsoluteUri, "AppServiceAuthSession=" + token);
             return user;
         }
     }

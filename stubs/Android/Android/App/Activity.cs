@@ -51,15 +51,6 @@ namespace Android.App
             ContentLayoutId = null;
         }
 
-        /// <summary>Runs the action now when on the main thread, else posts it to the main loop.</summary>
-        public void RunOnUiThread(Action action)
-        {
-            if (Looper.MainLooper.IsMainThread)
-                action();
-            else
-                Looper.MainLooper.Post(action);
-        }
-
         /// <summary>Marks the activity finishing; it is paused, stopped and destroyed on the main loop.</summary>
         public virtual void Finish()
         {

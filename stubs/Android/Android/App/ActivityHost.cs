@@ -37,16 +37,6 @@ namespace Android.App
             }
         }
 
-        /// <summary>The live activities, bottom of the back stack first.</summary>
-        public static IReadOnlyList<Activity> Activities
-        {
-            get
-            {
-                lock (Stack)
-                    return Stack.ToArray();
-            }
-        }
-
         /// <summary>The [Application] class among the assemblies, or null.</summary>
         public static Type FindApplicationType(IEnumerable<Assembly> assemblies) =>
             FindTypes(assemblies).FirstOrDefault(t => typeof(Application).IsAssignableFrom(t)

@@ -72,16 +72,6 @@ namespace Android.App
 
         public static NotificationManager FromContext(Android.Content.Context context) => Instance;
 
-        /// <summary>The channels created, by id.</summary>
-        public IReadOnlyDictionary<string, NotificationChannel> Channels
-        {
-            get
-            {
-                lock (gate)
-                    return new Dictionary<string, NotificationChannel>(channels);
-            }
-        }
-
         /// <summary>The notifications on show, by id (a Notify with the same id replaces the earlier one).</summary>
         public IReadOnlyDictionary<int, Notification> ActiveNotifications
         {

@@ -59,8 +59,6 @@ namespace Android.Graphics
             }
         }
 
-        public void Recycle() => Dispose();
-
         protected override void Dispose(bool disposing)
         {
             if (disposing)

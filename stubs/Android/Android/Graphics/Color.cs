@@ -36,8 +36,6 @@ namespace Android.Graphics
 
         public byte B => (byte)(argb & 0xFF);
 
-        public static Color Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha);
-
         public int ToArgb() => argb;
 
         public static implicit operator int(Color color) => color.argb;

@@ -1,17 +1,14 @@
 // Stand-in for android.graphics drawing (Android.Graphics): Canvas, Paint, Shader/LinearGradient and Typeface.
-// A Canvas made on a Bitmap (or an SKCanvas) really draws through SkiaSharp; every canvas also records the paints drawn.
+// A Canvas made on a Bitmap (or an SKCanvas) really draws through SkiaSharp.
 
 using System;
-using System.Collections.Generic;
 using SkiaSharp;
 
 namespace Android.Graphics
 {
     public partial class Canvas : Java.Lang.Object
     {
-        private readonly List<Paint> paintsDrawn = new List<Paint>();
-
-        /// <summary>A canvas that only records what is drawn.</summary>
+        /// <summary>A canvas that draws nowhere.</summary>
         public Canvas()
         {
         }
@@ -39,15 +36,11 @@ namespace Android.Graphics
 
         public int Height { get; }
 
-        /// <summary>The paints given to DrawPaint, in order.</summary>
-        public IReadOnlyList<Paint> PaintsDrawn => paintsDrawn;
-
         /// <summary>Fills the whole clip with the paint (its shader, when it has one).</summary>
         public void DrawPaint(Paint paint)
         {
             if (paint == null)
                 throw new ArgumentNullException(nameof(paint));
-            paintsDrawn.Add(paint);
             if (SKCanvas == null)
                 return;
             using (var skPaint = paint.ToSKPaint())

@@ -7,13 +7,12 @@ namespace Android.Views
 {
     public sealed partial class MotionEvent : Java.Lang.Object
     {
-        private MotionEvent(long downTime, long eventTime, MotionEventActions action, float x, float y)
+        private MotionEvent(long downTime, long eventTime, MotionEventActions action, float x)
         {
             DownTime = downTime;
             EventTime = eventTime;
             Action = action;
             X = x;
-            Y = y;
         }
 
         public MotionEventActions Action { get; }
@@ -24,14 +23,10 @@ namespace Android.Views
 
         private float X { get; }
 
-        private float Y { get; }
-
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState) =>
-            new MotionEvent(downTime, eventTime, action, x, y);
+            new MotionEvent(downTime, eventTime, action, x);
 
         public float GetX() => X;
-
-        public float GetY() => Y;
     }
 
     public enum MotionEventActions
