@@ -63,9 +63,6 @@ namespace AndroidHost
         /// <summary>True once quit ran (or the app has no activity left).</summary>
         public bool IsClosed { get; private set; }
 
-        /// <summary>The screen printed last.</summary>
-        public Screen LastScreen => last;
-
         /// <summary>The Forms platform of the activity on screen (null before MainActivity loads the app).</summary>
         public Platform Platform => (ActivityHost.Current as FormsAppCompatActivity)?.Platform;
 
@@ -332,8 +329,6 @@ namespace AndroidHost
                 if (taps.Count == 0)
                     continue;
                 var chosen = taps.Where(t => twice ? t.NumberOfTapsRequired == 2 : t.NumberOfTapsRequired <= 1).ToList();
-                if (chosen.Count == 0)
-                    chosen = taps;
                 EnsureEnabled(view);
                 foreach (var tap in chosen)
                     tap.SendTapped(view);
