@@ -388,6 +388,7 @@ namespace Evnenor.Ehsip
                 {
                     Stream = file.GetStreamWithImageRotatedForExternalStorage()
                 };
+                file.Dispose();
 
                 ViewModel.Attachments.Add(newAttachment);
             }
@@ -426,6 +427,7 @@ namespace Evnenor.Ehsip
                 {
                     Stream = file.GetStreamWithImageRotatedForExternalStorage()
                 };
+                file.Dispose();
 
                 ViewModel.Attachments.Add(newAttachment);
             }
@@ -443,7 +445,7 @@ namespace Evnenor.Ehsip
             var smallerDimension = Math.Min(width, height);
             var centerTargetBounds = smallerDimension / 2;
 
-            SKPaint paint = new SKPaint
+            using SKPaint paint = new SKPaint
             {
                 Style = SKPaintStyle.Fill,
                 Color = SKColor.Parse("#66000000"),
@@ -455,7 +457,7 @@ namespace Evnenor.Ehsip
             SKSvg svgX = new SKSvg();
             // The SVG is an embedded resource. Its name must match the assembly's default
             // namespace plus the file name.
-            System.IO.Stream xImage = typeof(App).GetTypeInfo().Assembly.GetManifestResourceStream("Evnenor.Ehsip.close-white-24px.svg");
+            using System.IO.Stream xImage = typeof(App).GetTypeInfo().Assembly.GetManifestResourceStream("Evnenor.Ehsip.close-white-24px.svg");
             svgX.Load(xImage);
 
             // The icon fills 75% of the side. Shifting it by half of the remaining 25% centres it.

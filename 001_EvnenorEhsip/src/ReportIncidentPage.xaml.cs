@@ -385,6 +385,7 @@ namespace Evnenor.Ehsip
 				{
 					Stream = result.GetStreamWithImageRotatedForExternalStorage()
 				};
+				result.Dispose();
 
 				ViewModel.Attachments.Add(imageAttachment);
 			}
@@ -423,6 +424,7 @@ namespace Evnenor.Ehsip
 				{
 					Stream = result.GetStreamWithImageRotatedForExternalStorage()
 				};
+				result.Dispose();
 
 				ViewModel.Attachments.Add(imageAttachment);
 			}
@@ -438,7 +440,7 @@ namespace Evnenor.Ehsip
 			var size = Math.Min(info.Width, info.Height);
 			var center = size / 2;
 
-			SKPaint paint = new SKPaint()
+			using SKPaint paint = new SKPaint()
 			{
 				Style = SKPaintStyle.Fill,
 				Color = SKColor.Parse("#66000000"),
@@ -447,7 +449,7 @@ namespace Evnenor.Ehsip
 			canvas.DrawCircle(center, center, center, paint);
 
 			var svg = new SKSvg();
-			var stream = typeof(App).GetTypeInfo().Assembly.GetManifestResourceStream("Evnenor.Ehsip.close-white-24px.svg");
+			using var stream = typeof(App).GetTypeInfo().Assembly.GetManifestResourceStream("Evnenor.Ehsip.close-white-24px.svg");
 			svg.Load(stream);
 
 			// The SVG is scaled to 75% of the square and offset by half of the remaining 25% on
