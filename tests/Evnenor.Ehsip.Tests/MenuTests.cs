@@ -1,8 +1,15 @@
+using System.Collections.Generic;
 using System.Linq;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
 using Evnenor.Ehsip.Models;
 using Evnenor.Ehsip.Storage;
 using Microsoft.WindowsAzure.MobileServices;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
+using CarouselView = Evnenor.MobileCore.Controls.CarouselView;
 
 namespace Evnenor.Ehsip.Tests
 {
@@ -86,6 +93,21 @@ namespace Evnenor.Ehsip.Tests
             Assert.Contains("item 1 of 3", _app.Host.Run("tap tourButton"));
             Assert.Contains("○●○", _app.Host.Run("swipe CarouselView left"));
             Assert.Contains("item 3 of 3", _app.Host.Run("swipe CarouselView left"));
+
+            // A short drag back snaps to the page before, and the carousel changes on the main thread.
+            var onMainThread = new List<bool>();
+            Looper.MainLooper.Invoke(() =>
+            {
+                var carousel = ((Layout<Xamarin.Forms.View>)((ContentPage)App.Current.MainPage.Navigation.ModalStack.Last()).Content).Children.OfType<CarouselView>().Single();
+                carousel.PropertyChanged += (s, e) => onMainThread.Add(Looper.MainLooper.IsMainThread);
+                var scroller = (HorizontalScrollView)((ViewGroup)Platform.GetRenderer(carousel).View).GetChildAt(0);
+                scroller.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 100, 10, 0));
+                for (var i = 1; i <= 6; i++)
+                    scroller.DispatchTouchEvent(MotionEvent.Obtain(0, i, MotionEventActions.Move, 100 + scroller.Width * 0.05f * i, 10, 0));
+                scroller.DispatchTouchEvent(MotionEvent.Obtain(0, 7, MotionEventActions.Up, 100 + scroller.Width * 0.3f, 10, 0));
+            });
+            Assert.Contains("item 2 of 3", _app.Host.Run("wait 0.5"));
+            Assert.DoesNotContain(false, onMainThread);
             Assert.Contains("== EntryPage ==", _app.Host.Run("tap exitTourLayout"));
         }
     }

@@ -20,6 +20,8 @@ namespace Evnenor.MobileCore.Droid.Renderers
         protected override void OnElementChanged(ElementChangedEventArgs<Picker> e)
         {
             base.OnElementChanged(e);
+            if (e.OldElement != null)
+                e.OldElement.SelectedIndexChanged -= Element_SelectedIndexChanged;
             if (e.NewElement != null && Control != null)
             {
                 var control = (BindablePicker)Element;
@@ -30,12 +32,14 @@ namespace Evnenor.MobileCore.Droid.Renderers
                 Control.SetTextSize(Android.Util.ComplexUnitType.Dp, (float)control.FontSize);
                 // Recolours on every selection change so the text colour follows the current
                 // choice.
-                Element.SelectedIndexChanged += (object sender, System.EventArgs args) =>
-                {
-                    ToggleColors();
-                };
+                Element.SelectedIndexChanged += Element_SelectedIndexChanged;
                 ToggleColors();
             }
+        }
+
+        private void Element_SelectedIndexChanged(object sender, System.EventArgs args)
+        {
+            ToggleColors();
         }
 
         private void ToggleColors()

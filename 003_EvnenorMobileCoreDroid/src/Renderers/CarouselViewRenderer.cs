@@ -29,6 +29,8 @@ namespace Evnenor.MobileCore.Droid.Renderers
         protected override void OnElementChanged(VisualElementChangedEventArgs e)
         {
             base.OnElementChanged(e);
+            if (e.OldElement != null)
+                e.OldElement.PropertyChanged -= ElementPropertyChanged;
             if (e.NewElement == null)
                 return;
 
@@ -106,7 +108,7 @@ namespace Evnenor.MobileCore.Droid.Renderers
             var targetX = targetIndex * _scrollView.Width;
             var runnable = new Java.Lang.Runnable(() => { _scrollView.SmoothScrollTo(targetX, 0); });
             _scrollView.Post(runnable);
-            Task.Delay(200).ContinueWith(x => { ((CarouselView)Element).SelectedIndex = targetIndex; });
+            Task.Delay(200).ContinueWith(x => { Device.BeginInvokeOnMainThread(() => ((CarouselView)Element).SelectedIndex = targetIndex); });
         }
 
         public override void Draw(Canvas canvas)
