@@ -121,8 +121,11 @@ namespace Evnenor.Ehsip.Droid
 					WorkManager.Instance.Enqueue(workRequest);
 				});
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
+				// A failed start is not dropped: the handler above logs it and the app stops,
+				// rather than running without App or the upload subscriptions.
+				throw;
 			}
 		}
 

@@ -12,7 +12,8 @@ namespace Evnenor.Ehsip.Droid
         {
             // Scales to the exact size without keeping the aspect ratio; 99.9 truncates to 99. The
             // output is always JPEG at quality 100.
-            var resizeImage = Bitmap.CreateScaledBitmap(BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length), (int)width, (int)height, false);
+            using (var decodedImage = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length))
+            using (var resizeImage = Bitmap.CreateScaledBitmap(decodedImage, (int)width, (int)height, false))
             using (MemoryStream ms = new MemoryStream())
             {
                 resizeImage.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
