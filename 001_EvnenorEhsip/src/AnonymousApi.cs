@@ -131,10 +131,10 @@ namespace Evnenor.Ehsip
             return result;
         }
 
-        public static void ReportAnonymousIncidentWithAttachmentsInBackground(UserReportedIncident report)
+        public static bool ReportAnonymousIncidentWithAttachmentsInBackground(UserReportedIncident report)
         {
-            // Every failure, from serializing, creating the folder or writing the file, is
-            // swallowed, and the caller gets no signal that the report was not queued.
+            // Every failure, from serializing, creating the folder or writing the file, returns
+            // false, and the report is not queued.
             try
             {
                 var json = JsonConvert.SerializeObject(report);
@@ -144,9 +144,9 @@ namespace Evnenor.Ehsip
                 // every save is harmless.
                 Directory.CreateDirectory(dataFolder);
                 var json1FileName = @"IR.{0}.json";
-                var newTimeStampPattern = @"yyyyMMddTHHmmssZ"; // Zulu GMT time
-                // The pattern has no fractional seconds, so two reports saved within the same UTC
-                // second get the same name and the later write replaces the earlier file.
+                var newTimeStampPattern = @"yyyyMMddTHHmmssfffffffZ"; // Zulu GMT time
+                // The pattern has fractional seconds, so two reports saved within the same UTC
+                // second get names of their own.
                 var fileName = string.Format(json1FileName, DateTime.UtcNow.ToString(newTimeStampPattern));
                 var fullPathFileName = Path.Combine(dataFolder, fileName);
                 File.WriteAllText(fullPathFileName, json);
@@ -161,9 +161,11 @@ namespace Evnenor.Ehsip
                 // upload later with the credentials that were active when the report was saved.
                 MessagingCenter.Send(string.Empty, MessagingCenterKey.StartAnonymousIncidentBackgroundUploader,
                     jobInfo);
+                return true;
             }
             catch (Exception)
             {
+                return false;
             }
         }
     }

@@ -284,9 +284,15 @@ namespace Evnenor.Ehsip
                 }
                 else
                 {
-                    await ViewModel.SubmitReport();
-                    await DisplayAlert(StringResources.IR_Report_Incident, StringResources.IR_Report_Incident_Successfully, StringResources.OK);
-                    await Navigation.PopModalAsync();
+                    if (await ViewModel.SubmitReport())
+                    {
+                        await DisplayAlert(StringResources.IR_Report_Incident, StringResources.IR_Report_Incident_Successfully, StringResources.OK);
+                        await Navigation.PopModalAsync();
+                    }
+                    else
+                    {
+                        await DisplayAlert(StringResources.IR_Report_Incident, StringResources.Please_Contact_Administrator, StringResources.OK);
+                    }
                 }
             }
             else

@@ -184,7 +184,7 @@ namespace Evnenor.Ehsip
             MessagingCenter.Send<Xamarin.Forms.Application, NotificationPayload>(App.Current, "PayloadNotificationReceived", payload);
         }
 
-        public void SubmitIncidentInBackground(UserReportedIncident Incident)
+        public bool SubmitIncidentInBackground(UserReportedIncident Incident)
         {
             // Save incident & send it to background uploader
             try
@@ -197,14 +197,14 @@ namespace Evnenor.Ehsip
                 // Both Android & IOS use the same folder structure .. dont use separate else statements
                 Directory.CreateDirectory(IncidentReportsDir);
 
-                // The name has one-second resolution in UTC, so two submissions within the same
-                // second write to the same path.
-                string fileName = "IR." + DateTime.UtcNow.ToString("yyyyMMddTHHmmssZ") + ".json";
+                // The name is the UTC time to the tenth of a microsecond, so two submissions
+                // within the same second write to separate files.
+                string fileName = "IR." + DateTime.UtcNow.ToString("yyyyMMddTHHmmssfffffffZ") + ".json";
 
                 string filepath = Path.Combine(IncidentReportsDir, fileName);
 
                 // Any failure from here on, in serializing, creating the folder or writing the
-                // file, is caught below and the uploader is not sent a job.
+                // file, is caught below, the uploader is not sent a job and false is returned.
                 System.IO.File.WriteAllText(filepath, JsonContent);
 
                 IncidentBackgroundUploaderJobInfo data = new IncidentBackgroundUploaderJobInfo();
@@ -213,9 +213,11 @@ namespace Evnenor.Ehsip
 
                 //Send AddJob message to backround uploader and start now.  Filepath will be passed in data.
                 MessagingCenter.Send<string, IncidentBackgroundUploaderJobInfo>(string.Empty, MessagingCenterKey.StartEmployeeIncidentBackgroundUploader, data);
+                return true;
             }
             catch (Exception)
             {
+                return false;
             }
         }
         public static short DeviceLocaleId

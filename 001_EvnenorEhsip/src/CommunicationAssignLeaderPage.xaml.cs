@@ -30,8 +30,11 @@ namespace Evnenor.Ehsip
 
             await ViewModel.GetOwnerLookup();
 
-            // A null Communication passes this check and then throws on the assignment below.
-            if (ViewModel.Communication?.Owner == null)
+            // Without a communication there is no owner to show.
+            if (ViewModel.Communication == null)
+                return;
+
+            if (ViewModel.Communication.Owner == null)
             {
                 ViewModel.Communication.Owner = EntityManager.GetEntity<User>();
             }

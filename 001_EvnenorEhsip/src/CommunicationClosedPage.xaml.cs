@@ -21,8 +21,7 @@ namespace Evnenor.Ehsip
             var clearTap = new TapGestureRecognizer();
             this.clearSelectedRecipientButton.GestureRecognizers.Add(clearTap);
             clearTap.Tapped += this.ClearSelectedRecipientButton_Clicked;
-            // Every selection is appended without a duplicate check, so picking the same user
-            // twice lists them twice.
+            // A selection is appended unless that user is already listed.
             this.recipients.SelectedIndexChanged += (s, e) =>
             {
                 if (this.ViewModel.SelectedRecipient != null && this.ViewModel.Communication != null)
@@ -32,7 +31,10 @@ namespace Evnenor.Ehsip
                         this.ViewModel.Communication.Recipients = new List<User>();
                     }
 
-                    this.ViewModel.Communication.Recipients.Add(this.ViewModel.SelectedRecipient);
+                    if (!this.ViewModel.Communication.Recipients.Any(x => x.Id == this.ViewModel.SelectedRecipient.Id))
+                    {
+                        this.ViewModel.Communication.Recipients.Add(this.ViewModel.SelectedRecipient);
+                    }
 
                     if (this.ViewModel.Communication.Recipients != null)
                     {

@@ -172,7 +172,7 @@ namespace Evnenor.Ehsip
                 isBsAllowedToChange = true;
             }
             else if (ViewModel.Communication.Id != null && 
-                     ViewModel.Communication.Type.Id == 5 && // CC_AllegationCommunicationType
+                     ViewModel.Communication.Type?.Id == 5 && // CC_AllegationCommunicationType
                      ViewModel.Communication.IsBusinessSensitive)
             {
                 isBsAllowedToChange = false;   
@@ -195,7 +195,8 @@ namespace Evnenor.Ehsip
 
             var entity = ViewModel.Concerns.FirstOrDefault(x => x == selected);
 
-            if (entity != null)
+            // Disabled rows are ignored, as they are when the row itself is tapped.
+            if (entity != null && entity.IsEnabled)
             {
                 entity.IsSelected = !entity.IsSelected;
             }

@@ -25,7 +25,11 @@ namespace Evnenor.Ehsip
                 if(_stream != value)
                 {
                     _stream = value;
-                    LoadBase64StringFromStream();
+                    // A null stream clears the attachment's picture.
+                    if (_stream == null)
+                        Base64String = null;
+                    else
+                        LoadBase64StringFromStream();
                     OnPropertyChanged(nameof(Stream));
                     OnPropertyChanged(nameof(Source));
                     OnPropertyChanged(nameof(Base64String));

@@ -284,10 +284,16 @@ namespace Evnenor.Ehsip
 				}
 				else
 				{
-					await ViewModel.SubmitReport();
-					await DisplayAlert(StringResources.IR_Report_Incident, StringResources.IR_Report_Incident_Successfully, StringResources.OK);
-					// Replacing MainPage leaves this page after a successful submit.
-					App.Current.MainPage = new MainPage();
+					if (await ViewModel.SubmitReport())
+					{
+						await DisplayAlert(StringResources.IR_Report_Incident, StringResources.IR_Report_Incident_Successfully, StringResources.OK);
+						// Replacing MainPage leaves this page after a successful submit.
+						App.Current.MainPage = new MainPage();
+					}
+					else
+					{
+						await DisplayAlert(StringResources.IR_Report_Incident, StringResources.Please_Contact_Administrator, StringResources.OK);
+					}
 				}
 			}
 			else

@@ -68,6 +68,20 @@ namespace Evnenor.Ehsip.Tests
         }
 
         [Fact]
+        public void AReportThatCannotBeSavedIsNotShownAsSubmitted()
+        {
+            WithoutReportFolder(_app, "Anonymous", () =>
+            {
+                OpenForm();
+                foreach (var command in new[] { "pick site 2", "pick location 1", "type locationDetail Dock 5", "type description Not saved", "row incidentTypesList 5" })
+                    _app.Host.Run(command);
+
+                Assert.Contains("An error occurred. Please contact the administrator.", _app.Host.Run("tap submitReportView"));
+                Assert.Contains("== AnonymousIncidentPage", _app.Host.Run("answer OK"));
+            });
+        }
+
+        [Fact]
         public void TheFormsRulesFollowTheSiteTheCityAndTheIncidentType()
         {
             OpenForm();
@@ -139,6 +153,27 @@ namespace Evnenor.Ehsip.Tests
             using (var bitmap = new SKBitmap(width, height))
                 File.WriteAllBytes(photo, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
             Environment.SetEnvironmentVariable("EHSIP_PHOTO", photo);
+        }
+
+        /// <summary>
+        /// Runs the steps with a file where the app's folder for reports of that kind goes, so no
+        /// report can be saved there.
+        /// </summary>
+        internal static void WithoutReportFolder(AppFixture app, string kind, Action steps)
+        {
+            var folder = Path.Combine(app.Home, "Documents", "IncidentReports", kind);
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            Directory.CreateDirectory(Path.GetDirectoryName(folder));
+            File.WriteAllText(folder, string.Empty);
+            try
+            {
+                steps();
+            }
+            finally
+            {
+                File.Delete(folder);
+            }
         }
 
         internal static string AddTile(string screen)

@@ -19,9 +19,9 @@ namespace Evnenor.Ehsip.Tests
             EntityManager.SaveEntity(new VerifyNewUser { NewUser = true }).Wait();
         }
 
-        string Open()
+        string Open(string userId = "1")
         {
-            _app.SignIn();
+            _app.SignIn(userId);
             return _app.Host.Run("menu \"Communication/Complaint\"");
         }
 
@@ -56,6 +56,13 @@ namespace Evnenor.Ehsip.Tests
         {
             Assert.DoesNotContain("submitButton Button \"Submit\"", Open());
             Shows(Run("tap previewButton"), "\"Riverside Plant\"", "\"Manufacturing\"", "\"Alex Morgan\"", "\"alex.morgan@example.com\"");
+        }
+
+        [Fact]
+        public void AUserWithNoDefaultSiteOpensWhat()
+        {
+            Open("5");
+            Assert.Contains("page 2 of stack: CommunicationWhatPage", Run("tap whatButton", "wait 0.5"));
         }
 
         [Fact]

@@ -54,6 +54,20 @@ namespace Evnenor.Ehsip.Tests
         }
 
         [Fact]
+        public void AReportThatCannotBeSavedIsNotShownAsSubmitted()
+        {
+            AnonymousReportTests.WithoutReportFolder(_app, "Employee", () =>
+            {
+                _app.SignIn();
+                foreach (var command in new[] { "menu \"Report Incident\"", "pick location 1", "type locationDetail Bay 4", "type description Not saved", "row incidentTypesList 1" })
+                    _app.Host.Run(command);
+
+                Assert.Contains("An error occurred. Please contact the administrator.", _app.Host.Run("tap submitReportView"));
+                Assert.Contains("page 1 of stack: ReportIncidentPage", _app.Host.Run("answer OK"));
+            });
+        }
+
+        [Fact]
         public void DiscardReturnsToTheMainPage()
         {
             _app.SignIn();

@@ -54,9 +54,10 @@ namespace Evnenor.Ehsip.Tests
 
             await EntityManager.ExecuteCache(server);
             var cached = await EntityManager.ExecuteCache(server, d => d.Id == 2);
-            await EntityManager.ExecuteCache(server, d => d.Id == 3);
+            var unmatched = await EntityManager.ExecuteCache(server, d => d.Id == 3);
 
             Assert.Equal("Maintenance", cached.Single().Name);
+            Assert.Empty(unmatched);
             Assert.Equal(2, calls);
         }
 

@@ -93,7 +93,7 @@ namespace Evnenor.Ehsip.Models
             this.IfInvestigationRequired = false;
             this.IsConcernConfirmed = false;
             this.IsMediaAttentionRequired = false;
-            this.Date = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.UtcNow.Minute, DateTime.Now.Second);
+            this.Date = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
             this.Time = DateTime.Now.TimeOfDay;
         }
 

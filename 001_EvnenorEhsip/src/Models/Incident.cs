@@ -35,7 +35,7 @@ namespace Evnenor.Ehsip.Models
 
         public Incident()
         {
-            Date = new DateTime(2016, 08, 29);
+            Date = DateTime.Today;
         }
 
         public int? Id

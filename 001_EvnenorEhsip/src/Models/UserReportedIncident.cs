@@ -45,7 +45,7 @@ namespace Evnenor.Ehsip.Models
             // IncidentTypes starts empty rather than null, while Attachments stays null until
             // assigned.
             _incidentTypes = new List<IncidentType>();
-            this.IncidentDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.UtcNow.Minute, DateTime.Now.Second);
+            this.IncidentDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
             this.Time = DateTime.Now.TimeOfDay;            
         }
 

@@ -74,8 +74,9 @@ namespace Evnenor.Ehsip.Storage
                 await s_CacheContext.InsertCache<T>(result);
             }
 
-            // Throws if method returns null.
-            return result.ToList();
+            // Throws if method returns null. A fetched list is filtered too, so only matches are
+            // returned.
+            return filter == null ? result.ToList() : result.Where(filter).ToList();
         }
 
         static string CreateCacheKey<T>(params T[] keys)

@@ -204,10 +204,9 @@ namespace Evnenor.Ehsip.ViewModels
                 await RunSafe(new Task(() =>
                 {
                     Status = StringResources.IR_Submitting_Report;
-                    // The call is not awaited, so result becomes true once the upload is handed
-                    // off, not when it succeeds.
-                    AnonymousApi.ReportAnonymousIncidentWithAttachmentsInBackground(Incident);
-                    result = true;
+                    // The upload is not awaited, so result becomes true once the report is saved
+                    // and handed off, not when the upload succeeds.
+                    result = AnonymousApi.ReportAnonymousIncidentWithAttachmentsInBackground(Incident);
                 }));
             }
 

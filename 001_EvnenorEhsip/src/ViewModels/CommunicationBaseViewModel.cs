@@ -115,10 +115,9 @@ namespace Evnenor.Ehsip.ViewModels
 
                         // Type Id 5 or required media attention adds a reminder naming the site's
                         // divisional leads and regional managers.
-                        if (Communication.Type.Id == 5 ||
+                        if (Communication.Type?.Id == 5 ||
                             Communication.IsMediaAttentionRequired)
                         {
-                            // Communication.Type must be set here or the check above throws.
                             var divisionalLeads = await Communication.Site.GetDivisionalLeadsAsync();
                             var regionalManagers = await Communication.Site.GetRegionalManagersAsync();
 

@@ -94,8 +94,8 @@ namespace Evnenor.Ehsip.ViewModels
 		/// </summary>
 		public void SetValidatorIndicator()
 		{
-			// All flags are reset first so a missing section shows as invalid; ValidatorWhen and
-			// ValidatorInitialMoreDetails are not reset here.
+			// All flags are reset first so a missing section shows as invalid; ValidatorWhen is
+			// not reset here.
 			ValidatorWhere = false;
 			ValidatorWhat = false;
 			ValidatorWho = false;
@@ -104,6 +104,7 @@ namespace Evnenor.Ehsip.ViewModels
 			ValidatorInitialWhere = false;
 			ValidatorInitialWhat = false;
 			ValidatorInitialWho = false;
+			ValidatorInitialMoreDetails = false;
 
 			if (Communication != null)
 			{
@@ -152,7 +153,7 @@ namespace Evnenor.Ehsip.ViewModels
 				}
 
 				// Both checks run only when area labels and severity exist; with either missing
-				// both stay at their previous or reset values.
+				// both stay at their reset values.
 				if (Communication.AreaLabels != null && Communication.Severity != null)
 				{
 					ValidatorMoreDetails = Communication.Severity.Id > 0 && !string.IsNullOrEmpty(Communication.InitialReviewSummary);

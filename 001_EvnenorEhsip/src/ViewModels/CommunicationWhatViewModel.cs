@@ -27,18 +27,16 @@ namespace Evnenor.Ehsip.ViewModels
 
 			using (new ModelBusy(this))
 			{
-				// The async delegate makes the outer Task finish at its first await, so RunSafe
-				// and ModelBusy may end before both lists arrive.
-				await RunSafe(new Task(async delegate
+				await RunSafe(new Task(delegate
 				{
 					Status = StringResources.Loading;
 
 					RegionalManagers = new List<User>();
-					// Communication and its Site must be set before this runs.
-					RegionalManagers = await Communication.Site.GetRegionalManagersAsync();
+					// Communication and its Site must be set, or this throws inside RunSafe.
+					RegionalManagers = Communication.Site.GetRegionalManagersAsync().Result;
 
 					DivisionalLeads = new List<User>();
-					DivisionalLeads = await Communication.Site.GetDivisionalLeadsAsync();
+					DivisionalLeads = Communication.Site.GetDivisionalLeadsAsync().Result;
 				}));
 			}
 		}

@@ -113,11 +113,13 @@ namespace Evnenor.Ehsip.ViewModels
             }
         }
 
-        public async Task SubmitReport()
+        public async Task<bool> SubmitReport()
         {
+            bool result = false;
+
             if (IsBusy)
             {
-                return;
+                return result;
             }          
 
             // Add type
@@ -148,9 +150,11 @@ namespace Evnenor.Ehsip.ViewModels
 
                     // Hands the incident to the app and returns; the upload itself is not awaited
                     // here.
-                    App.Current.SubmitIncidentInBackground(Incident);
+                    result = App.Current.SubmitIncidentInBackground(Incident);
                 }));
             }
+
+            return result;
         }        
 
         public List<Site> Sites

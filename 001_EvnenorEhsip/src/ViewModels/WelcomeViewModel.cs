@@ -58,10 +58,10 @@ namespace Evnenor.Ehsip.ViewModels
                     if(user.DefaultSite != null && user.DefaultSite?.Id > 0 && !isExecutiveAdmin)
                     {
                         // LastOrDefault returns null when the site is missing from the fetched
-                        // list, and site.Name then throws.
+                        // list, and the user's own default site then gives the name.
                         site = Sites.LastOrDefault(x => x.Id == user.DefaultSite.Id);
 
-                        WelcomeMessage = string.Format(StringResources.WP_Welcome_Message, site.Name);
+                        WelcomeMessage = string.Format(StringResources.WP_Welcome_Message, (site ?? user.DefaultSite).Name);
                         RolesMessage = string.Format(StringResources.WP_Roles_Message);                        
                         // Only this branch loads subject experts; the others leave SMEUserList as
                         // it was.
@@ -72,7 +72,7 @@ namespace Evnenor.Ehsip.ViewModels
                     {
                         site = Sites.LastOrDefault(x => x.Id == user.DefaultSite.Id);
 
-                        WelcomeMessage = string.Format(StringResources.WP_Executive_Admin_Role, site.Name);
+                        WelcomeMessage = string.Format(StringResources.WP_Executive_Admin_Role, (site ?? user.DefaultSite).Name);
                         DisplayRoleMsg = false;
                     }
                     else
