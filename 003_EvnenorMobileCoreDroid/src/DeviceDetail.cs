@@ -42,8 +42,8 @@ namespace Evnenor.MobileCore.Droid
             _density = metrics.Density;
             // Converts pixels to density-independent units, truncating toward zero; for example
             // 1080 px at density 3.0 gives 360.
-            _screenWidth = (int)((double)metrics.WidthPixels / _density);
-            _screenHeight = (int)((double)metrics.HeightPixels / _density);
+            _screenWidth = (int)(metrics.WidthPixels / _density);
+            _screenHeight = (int)(metrics.HeightPixels / _density);
 
             // Maker and model are joined with a pipe, giving "maker|model"; consumers that split
             // this value depend on that separator.

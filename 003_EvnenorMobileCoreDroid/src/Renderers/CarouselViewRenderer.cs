@@ -95,7 +95,7 @@ namespace Evnenor.MobileCore.Droid.Renderers
 
         private void SnapScroll()
         {
-            var index = (float)_scrollView.ScrollX / (float)_scrollView.Width;
+            var index = (float)_scrollView.ScrollX / _scrollView.Width;
             // Snaps the way the last movement went. For 1.3, a negative step gives 1, a positive
             // step gives 2, and no movement gives 1.
             double snapIndex = _deltaX < 0 ? Java.Lang.Math.Floor(index) :
