@@ -28,7 +28,7 @@ namespace Evnenor.Ehsip.Droid
         public override Result DoWork()
         {
             string incidentFileName = this.InputData.GetString("incidentFileName");
-            string mobilesServiceUserId = this.InputData.GetString("mobileServiceUserId");
+            string mobileServiceUserId = this.InputData.GetString("mobileServiceUserId");
             string mobileServiceAuthToken = this.InputData.GetString("mobileServiceAuthToken");
 
 			string incidentData = null;
@@ -44,7 +44,7 @@ namespace Evnenor.Ehsip.Droid
 			// This client is built on each run for a separate host with its own handler, and
 			// authenticates with the user id and token passed in the input data.
 			MobileServiceClient mobileCloudClient = new MobileServiceClient("https://incident-drop.example", new App.AppKeyHandler());
-            mobileCloudClient.CurrentUser = new MobileServiceUser(mobilesServiceUserId);
+            mobileCloudClient.CurrentUser = new MobileServiceUser(mobileServiceUserId);
             mobileCloudClient.CurrentUser.MobileServiceAuthenticationToken = mobileServiceAuthToken;
 
             try
@@ -79,8 +79,7 @@ namespace Evnenor.Ehsip.Droid
 				NotificationManager notificationManager = (NotificationManager)this.ApplicationContext.GetSystemService(Context.NotificationService);
 				// A fixed id of 1 means each anonymous success replaces the previous anonymous
 				// notification instead of stacking.
-				int nId = 1;
-				notificationManager.Notify(nId, builder.Build());
+				notificationManager.Notify(1, builder.Build());
 
 				return Result.InvokeSuccess();
 			}

@@ -32,7 +32,7 @@ namespace Evnenor.Ehsip.Droid
 		{
             // API 21 and later offer RemoveAllCookies with a callback; older versions only have
             // the synchronous RemoveAllCookie.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
             {
                 CookieManager.Instance.RemoveAllCookies(null);
             }

@@ -45,8 +45,8 @@ namespace Evnenor.Ehsip.Droid
 			_density = displayMetrics.Density;
 			// Pixels divided by density give density-independent units. For example, 1080 px at
 			// density 2.625 gives 411 after truncation.
-			_screenWidth = (int)((float)displayMetrics.WidthPixels / ((float)_density));
-			_screenHeight = (int)((float)displayMetrics.HeightPixels / ((float)_density));
+			_screenWidth = (int)(displayMetrics.WidthPixels / (float)_density);
+			_screenHeight = (int)(displayMetrics.HeightPixels / (float)_density);
 			// Combined in the form manufacturer|model.
 			_manufacturer = string.Format("{0}|{1}", Android.OS.Build.Manufacturer, Android.OS.Build.Model);
 			_hardwareVersion = Android.OS.Build.Hardware;

@@ -28,7 +28,7 @@ namespace Evnenor.Ehsip.Droid
         public override Result DoWork()
         {
             string incidentFileName = this.InputData.GetString("incidentFileName");
-            string mobilesServiceUserId = this.InputData.GetString("mobileServiceUserId");
+            string mobileServiceUserId = this.InputData.GetString("mobileServiceUserId");
             string mobileServiceAuthToken = this.InputData.GetString("mobileServiceAuthToken");
 
 			string incidentData = null;
@@ -42,7 +42,7 @@ namespace Evnenor.Ehsip.Droid
 			}
 
 			MobileServiceClient mobileCloudClient = new MobileServiceClient("https://safety-backend.example/");
-            mobileCloudClient.CurrentUser = new MobileServiceUser(mobilesServiceUserId);
+            mobileCloudClient.CurrentUser = new MobileServiceUser(mobileServiceUserId);
             mobileCloudClient.CurrentUser.MobileServiceAuthenticationToken = mobileServiceAuthToken;
 
             try
@@ -83,8 +83,7 @@ namespace Evnenor.Ehsip.Droid
 				// The numeric incident id serves as the notification id, so each report gets its
 				// own notification. A non-numeric id makes int.Parse throw, which is caught below
 				// as Failure.
-				int nId = int.Parse(incidentId);
-				notificationManager.Notify(nId, builder.Build());
+				notificationManager.Notify(int.Parse(incidentId), builder.Build());
 
 				return Result.InvokeSuccess();
 			}

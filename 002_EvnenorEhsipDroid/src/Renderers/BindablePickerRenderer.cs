@@ -44,11 +44,11 @@ namespace Evnenor.Ehsip.Droid.Renderers
             base.OnElementPropertyChanged(sender, e);
             // Cast assumes this renderer is only attached to BindablePicker elements; any other
             // Picker would throw here.
-            BindablePicker Cv = (BindablePicker)this.Element;
+            BindablePicker picker = (BindablePicker)this.Element;
             // Selection and placeholder colour changes recolour the text; alignment changes
             // reapply gravity.
             if (e.PropertyName == BindablePicker.HorizontalTextAlignmentProperty.PropertyName)
-                RendererHelper.SetHorizontalTextAlignment(Control, Cv.HorizontalTextAlignment);
+                RendererHelper.SetHorizontalTextAlignment(Control, picker.HorizontalTextAlignment);
             else if (e.PropertyName == Xamarin.Forms.Picker.SelectedIndexProperty.PropertyName 
                 || e.PropertyName == Xamarin.Forms.Picker.SelectedItemProperty.PropertyName
                 || e.PropertyName == BindablePicker.PlaceholderColorProperty.PropertyName)
@@ -62,16 +62,16 @@ namespace Evnenor.Ehsip.Droid.Renderers
         /// </summary>
         private void ToggleColors()
         {
-            var entry = (BindablePicker)this.Element;
+            var picker = (BindablePicker)this.Element;
             // Index 0 is treated like no selection, so the first item and an empty picker (-1)
             // both show the placeholder colour; only later items use TextColor.
-            if (entry.SelectedIndex > 0)
+            if (picker.SelectedIndex > 0)
             {
-                Control.SetTextColor (ColorExtensions.ToAndroid (entry.TextColor));
+                Control.SetTextColor (ColorExtensions.ToAndroid (picker.TextColor));
             }
             else
             {
-                Control.SetTextColor(ColorExtensions.ToAndroid (entry.PlaceholderColor));
+                Control.SetTextColor(ColorExtensions.ToAndroid (picker.PlaceholderColor));
             }
         }
     }
