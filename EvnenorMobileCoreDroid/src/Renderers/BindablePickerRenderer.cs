@@ -29,7 +29,7 @@ namespace Evnenor.MobileCore.Droid.Renderers
                 Control.Typeface = RendererHelper.GetFont(e.NewElement);
                 // Size is in dp rather than sp, so the system font-scale setting does not enlarge
                 // picker text.
-                Control.SetTextSize(Android.Util.ComplexUnitType.Dp, (float)control.FontSize);
+                Control.SetTextSize(Android.Util.ComplexUnitType.Dip, (float)control.FontSize);
                 // Recolours on every selection change so the text colour follows the current
                 // choice.
                 Element.SelectedIndexChanged += Element_SelectedIndexChanged;

@@ -26,7 +26,7 @@ namespace Evnenor.MobileCore.Droid.Renderers
                 RendererHelper.SetHorizontalTextAlignment(Control, control.HorizontalTextAlignment);
                 Control.Typeface = RendererHelper.GetFont(e.NewElement);
                 // Dp units keep the text size fixed whatever the system font-scale setting is.
-                Control.SetTextSize(Android.Util.ComplexUnitType.Dp, (float)control.FontSize);
+                Control.SetTextSize(Android.Util.ComplexUnitType.Dip, (float)control.FontSize);
             }
         }
     }

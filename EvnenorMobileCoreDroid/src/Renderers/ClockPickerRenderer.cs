@@ -25,7 +25,7 @@ namespace Evnenor.MobileCore.Droid.Renderers
                 RendererHelper.SetHorizontalTextAlignment(Control, control.HorizontalTextAlignment);
                 Control.Typeface = RendererHelper.GetFont(e.NewElement);
                 // FontSize is taken as dp, so accessibility font scaling has no effect here.
-                Control.SetTextSize(Android.Util.ComplexUnitType.Dp, (float)control.FontSize);
+                Control.SetTextSize(Android.Util.ComplexUnitType.Dip, (float)control.FontSize);
             }
         }
     }

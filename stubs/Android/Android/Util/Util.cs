@@ -1,5 +1,5 @@
 // Stand-in for android.util (Android.Util): display metrics of a plain 1080x1920 phone at density 2.0 (settable),
-// and the text size units (Dp is the name 003 uses; Mono.Android calls it Dip).
+// and the text size units.
 
 namespace Android.Util
 {
@@ -18,7 +18,6 @@ namespace Android.Util
     {
         Px = 0,
         Dip = 1,
-        Dp = 1,
         Sp = 2
     }
 }
