@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms.Platform.Android.ScrollViewRenderer: a FrameLayout standing for a Forms ScrollView.
 // For a horizontal (or both-ways) ScrollView it makes, in SetElement after OnElementChanged, a HorizontalScrollView
-// kept in the private field _hScrollView (which 003's CarouselViewRenderer reads by reflection) holding one child as
+// kept in the private field _hScrollView (which the core library's CarouselViewRenderer reads by reflection) holding one child as
 // wide as the content; the native scroll position is reported to the element (ScrollX/Scrolled), and the element's
 // ScrollToAsync scrolls the native view.
 

@@ -1,4 +1,4 @@
-// Stand-in for android.text (Android.Text): TextUtils.IsEmpty, so that the namespace 002's picker renderer imports exists.
+// Stand-in for android.text (Android.Text): TextUtils.IsEmpty, so that the namespace the Android head's picker renderer imports exists.
 
 namespace Android.Text
 {

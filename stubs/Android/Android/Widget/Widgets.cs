@@ -1,7 +1,7 @@
 // Stand-in for android.widget (Android.Widget): TextView/EditText keep what a renderer applies (text, hint, colour,
 // gravity, typeface, size in px) so it can be read back; FrameLayout; HorizontalScrollView scrolls within its child
 // and follows a dragging finger.
-// No DatePicker/TimePicker here: they would clash with Xamarin.Forms' in 003's renderers.
+// No DatePicker/TimePicker here: they would clash with Xamarin.Forms' in the core library's Android renderers.
 
 using Android.Content;
 using Android.Graphics;
