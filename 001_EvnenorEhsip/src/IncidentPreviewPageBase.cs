@@ -5,11 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Evnenor.Ehsip
 {
-    [XamlFilePath("Pages/IncidentPreviewPage.xaml")]
-    public partial class IncidentPreviewPage : IncidentPreviewPageBase { }
-
     /// <summary>
-    /// Non-generic base lets the XAML root element declare this page without type arguments.
+    /// Closes the generic base page over IncidentPreviewViewModel for the page built in code.
     /// </summary>
     public class IncidentPreviewPageBase : BaseContentPage<IncidentPreviewViewModel> { }
 }

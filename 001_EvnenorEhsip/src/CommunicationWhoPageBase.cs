@@ -4,7 +4,7 @@ using Evnenor.Ehsip.ViewModels;
 namespace Evnenor.Ehsip
 {
     /// <summary>
-    /// A non-generic base lets the XAML root name a single type in place of the generic page.
+    /// Closes the generic base page over CommunicationWhoViewModel for the page built in code.
     /// </summary>
     public class CommunicationWhoPageBase : BaseContentPage<CommunicationWhoViewModel>
     {
