@@ -67,17 +67,17 @@ namespace Evnenor.Ehsip
                 // The username and password are inserted into the form body as given, without URL
                 // encoding, so the captcha id and the typed answer go through unchanged.
                 var content = new System.Net.Http.StringContent($"grant_type=password&username={uniqueId}&password={text}");
-                var result1 = await App.AnonymousClient.InvokeApiAsync(nameof(Authenticate), content,
+                var response = await App.AnonymousClient.InvokeApiAsync(nameof(Authenticate), content,
                     System.Net.Http.HttpMethod.Post, null, null);
-                var resultText = await result1.Content.ReadAsStringAsync();
+                var resultText = await response.Content.ReadAsStringAsync();
                 var token = JsonConvert.DeserializeObject<AuthenticationToken>(resultText);
-                var u = new MobileServiceUser(token.Guid) {MobileServiceAuthenticationToken = token.Access_Token};
+                var user = new MobileServiceUser(token.Guid) {MobileServiceAuthenticationToken = token.Access_Token};
                 // Setting CurrentUser makes later calls on AnonymousClient, including the report
                 // calls, carry this token.
-                App.AnonymousClient.CurrentUser = u;
+                App.AnonymousClient.CurrentUser = user;
                 // The user was just constructed, so this only reports that no exception was thrown
                 // before this line.
-                result = u != null;
+                result = user != null;
             }
             catch (MobileServiceInvalidOperationException mobileServiceInvalidOperationException)
             {
@@ -143,11 +143,11 @@ namespace Evnenor.Ehsip
                 // CreateDirectory does nothing when the folder already exists, so calling it on
                 // every save is harmless.
                 Directory.CreateDirectory(dataFolder);
-                var json1FileName = @"IR.{0}.json";
-                var newTimeStampPattern = @"yyyyMMddTHHmmssfffffffZ"; // Zulu GMT time
+                var fileNamePattern = @"IR.{0}.json";
+                var timeStampPattern = @"yyyyMMddTHHmmssfffffffZ"; // Zulu GMT time
                 // The pattern has fractional seconds, so two reports saved within the same UTC
                 // second get names of their own.
-                var fileName = string.Format(json1FileName, DateTime.UtcNow.ToString(newTimeStampPattern));
+                var fileName = string.Format(fileNamePattern, DateTime.UtcNow.ToString(timeStampPattern));
                 var fullPathFileName = Path.Combine(dataFolder, fileName);
                 File.WriteAllText(fullPathFileName, json);
 

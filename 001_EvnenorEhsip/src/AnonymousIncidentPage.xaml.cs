@@ -81,16 +81,16 @@ namespace Evnenor.Ehsip
 
         void LimitText(object sender, int maxlength = 100)
         {
-            if (!(sender is Entry word))
+            if (!(sender is Entry entry))
             {
                 return;
             }
 
-            var text = word.Text;
+            var text = entry.Text;
             if (text != null && text.Length > maxlength)
             {
                 text = text.Remove(text.Length - 1);
-                word.Text = text;
+                entry.Text = text;
             }
         }
 
@@ -320,8 +320,8 @@ namespace Evnenor.Ehsip
 
         private void DeleteAttachmentItem_Tapped(object sender, EventArgs e)
         {
-            var vm = ((View)sender).Parent.BindingContext as IAttachment;
-            ViewModel.Attachments.Remove(vm);
+            var attachment = ((View)sender).Parent.BindingContext as IAttachment;
+            ViewModel.Attachments.Remove(attachment);
         }
 
         private async Task<bool> RequestUserPermissionsAsync(params Permission[] permissions)
@@ -443,13 +443,13 @@ namespace Evnenor.Ehsip
         {
             int width = e.Info.Width;
             int height = e.Info.Height;
-            SKCanvas surface = e.Surface.Canvas;
-            surface.Clear();
+            SKCanvas canvas = e.Surface.Canvas;
+            canvas.Clear();
 
             // The badge is drawn in the top-left square of the smaller side. The circle's radius
             // is half that side.
             var smallerDimension = Math.Min(width, height);
-            var centerTargetBounds = smallerDimension / 2;
+            var center = smallerDimension / 2;
 
             using SKPaint paint = new SKPaint
             {
@@ -458,19 +458,19 @@ namespace Evnenor.Ehsip
                 IsAntialias = true
             };
 
-            surface.DrawCircle(centerTargetBounds, centerTargetBounds, centerTargetBounds, paint);
+            canvas.DrawCircle(center, center, center, paint);
 
-            SKSvg svgX = new SKSvg();
+            SKSvg svg = new SKSvg();
             // The SVG is an embedded resource. Its name must match the assembly's default
             // namespace plus the file name.
-            using System.IO.Stream xImage = typeof(App).GetTypeInfo().Assembly.GetManifestResourceStream("Evnenor.Ehsip.close-white-24px.svg");
-            svgX.Load(xImage);
+            using System.IO.Stream stream = typeof(App).GetTypeInfo().Assembly.GetManifestResourceStream("Evnenor.Ehsip.close-white-24px.svg");
+            svg.Load(stream);
 
             // The icon fills 75% of the side. Shifting it by half of the remaining 25% centres it.
-            // For example, on a 40 px surface the icon is 30 px wide and offset by 5 px on each
+            // For example, on a 40 px canvas the icon is 30 px wide and offset by 5 px on each
             // axis.
             float maxIconDimension = smallerDimension * 0.75f;
-            var sourceBounds = svgX.Picture.CullRect;
+            var sourceBounds = svg.Picture.CullRect;
             var sourceMaxDimension = Math.Max(sourceBounds.Width, sourceBounds.Height);
             var iconMatrixScale = maxIconDimension / sourceMaxDimension;
 
@@ -478,7 +478,7 @@ namespace Evnenor.Ehsip
 
             iconMatrix.TransX = (smallerDimension * 0.25f) / 2;
             iconMatrix.TransY = (smallerDimension * 0.25f) / 2;
-            surface.DrawPicture(svgX.Picture, ref iconMatrix);
+            canvas.DrawPicture(svg.Picture, ref iconMatrix);
         }
 
         private void Department_SelectedIndexChanged(object sender, EventArgs e)

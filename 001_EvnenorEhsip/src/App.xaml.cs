@@ -37,8 +37,8 @@ namespace Evnenor.Ehsip
 
             // Only full Internet access counts as reachable. Any other NetworkAccess value sets
             // this to false, both here and in the change handler.
-            IsNetworkRechable = (Xamarin.Essentials.Connectivity.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet);
-            Xamarin.Essentials.Connectivity.ConnectivityChanged += (sender, args) => { IsNetworkRechable = (args.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet); };
+            IsNetworkReachable = (Xamarin.Essentials.Connectivity.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet);
+            Xamarin.Essentials.Connectivity.ConnectivityChanged += (sender, args) => { IsNetworkReachable = (args.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet); };
             MobileCore.BaseContentPage.DefaultBarTextColor = Color.Black;
             this.InitializeComponent();
             App.MobileClient.CurrentUser = null; // Force always re-login
@@ -86,7 +86,7 @@ namespace Evnenor.Ehsip
         }
 
         public static IPushNotifications Push => s_Push ?? (s_Push = DependencyService.Get<IPushNotifications>());
-        public bool IsNetworkRechable { get; set; }
+        public bool IsNetworkReachable { get; set; }
         public static IImageResizer ImageResizer => s_ImageResizer ?? (s_ImageResizer = DependencyService.Get<IImageResizer>());
 
         public string CryptoPassword { get { return "<crypto-password>"; } }

@@ -45,11 +45,11 @@ namespace Evnenor.Ehsip
         isSwitchLoop = true;
       }
 
-      var countItemSelected = ViewModel.EhsStandard;
-      for (var idx = 0; idx < countItemSelected.Count; idx++)
+      var standards = ViewModel.EhsStandard;
+      for (var idx = 0; idx < standards.Count; idx++)
       {
         // Compared by Id, so only the toggled item stays on.
-        if (countItemSelected[idx].Entity.Id != selectedItemId && countItemSelected[idx].IsSelected  ) {
+        if (standards[idx].Entity.Id != selectedItemId && standards[idx].IsSelected  ) {
           ViewModel.EhsStandard[idx].IsSelected = false;
         }
       }

@@ -17,7 +17,7 @@ namespace Evnenor.Ehsip
             this.InitializeComponent();
             this.confirmButton.Clicked += this.ConfirmButton_Clicked;
             this.cancelButton.Clicked += this.CancelButton_Clicked;
-            this.searchRecipientButton.Clicked += this.SearchRecipientButtonButton_Clicked;
+            this.searchRecipientButton.Clicked += this.SearchRecipientButton_Clicked;
             var clearTap = new TapGestureRecognizer();
             this.clearSelectedRecipientButton.GestureRecognizers.Add(clearTap);
             clearTap.Tapped += this.ClearSelectedRecipientButton_Clicked;
@@ -73,7 +73,7 @@ namespace Evnenor.Ehsip
             this.ViewModel.Communication = comm;
         }
 
-        private async void SearchRecipientButtonButton_Clicked(object sender, EventArgs e)
+        private async void SearchRecipientButton_Clicked(object sender, EventArgs e)
         {
             var query = this.searchRecipient.Text;
             // Only null is skipped; the entry starts as an empty string, so an empty search still

@@ -373,10 +373,10 @@ namespace Evnenor.Ehsip
             {
                 // Unlike full submit, every required-field error is listed, joined as e.g. "Site,
                 // Title".
-                var validationEnums = ViewModel.HumanizeValidationErrors(validationErrors);
+                var errorNames = ViewModel.HumanizeValidationErrors(validationErrors);
 
                 await DisplayAlert(StringResources.Communication_Complaint,
-                    string.Format(StringResources.Validation_Required, string.Join(", ", validationEnums)),
+                    string.Format(StringResources.Validation_Required, string.Join(", ", errorNames)),
                     StringResources.OK);
             }
 

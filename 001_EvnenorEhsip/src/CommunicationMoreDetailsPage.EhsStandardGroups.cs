@@ -35,25 +35,25 @@ namespace Evnenor.Ehsip
             // a second page. It is turned back on only after the push completes.
             this.selectEhsStandard.IsEnabled = false;
 
-            List<string> selectedAreaId = new List<string>();
-            var selectedArea = this.ViewModel.EhsStandardGroup;
-            for (int i = 0; i < selectedArea.Count; i++)
+            List<string> selectedGroupIds = new List<string>();
+            var groups = this.ViewModel.EhsStandardGroup;
+            for (int i = 0; i < groups.Count; i++)
             {
                 // Each group that is not selected is passed by its id to
                 // SetSelectedEhsStandardAreaAsync, one at a time and in list order. Only the ids
                 // of selected groups are collected for loading.
-                if (!selectedArea[i].IsSelected)
+                if (!groups[i].IsSelected)
                 {
-                    await this.SetSelectedEhsStandardAreaAsync(selectedArea[i].Entity.Id);
+                    await this.SetSelectedEhsStandardAreaAsync(groups[i].Entity.Id);
                     continue;
                 }
 
-                selectedAreaId.Add(selectedArea[i].Entity.Id.ToString());
+                selectedGroupIds.Add(groups[i].Entity.Id.ToString());
             }
 
             // This must finish before the marking loop, which searches the EhsStandard list this
             // call fills.
-            await this.ViewModel.LoadEhsStandardData(selectedAreaId);
+            await this.ViewModel.LoadEhsStandardData(selectedGroupIds);
 
             // List of selected EhsStandards
             if (this.ViewModel.Communication.AreaLabels != null)

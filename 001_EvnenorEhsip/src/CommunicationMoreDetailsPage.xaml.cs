@@ -239,8 +239,8 @@ namespace Evnenor.Ehsip
             if (ViewModel.EhsStandardGroup != null)
             {
                 // color validations
-                var ehsValidation = ViewModel.EhsStandardGroup.FirstOrDefault(obj => obj.IsSelected == true);
-                if (ehsValidation != null)
+                var selectedGroup = ViewModel.EhsStandardGroup.FirstOrDefault(obj => obj.IsSelected == true);
+                if (selectedGroup != null)
                 {
                     selectEhsStandard.BackgroundColor = (Color)Application.Current.Resources["CCAccentColor"];
                     selectEhsStandard.TextColor = Color.White;
@@ -283,12 +283,12 @@ namespace Evnenor.Ehsip
             {
                 // The group ids are taken per label, so duplicates are passed through to the API
                 // as they are.
-                var ehsStandardGroups = ViewModel.Communication.AreaLabels.Select(x => x.EhsStandardGroup.Id).ToList();
+                var ehsStandardGroupIds = ViewModel.Communication.AreaLabels.Select(x => x.EhsStandardGroup.Id).ToList();
 
                 // The API is only called when at least one area label exists; otherwise Groups
                 // becomes an empty list.
-                ViewModel.Communication.Groups = ehsStandardGroups.Any() ?
-                    await MobileApiContext.CommComplaint.GetEhsCommGroupsAsync(ehsStandardGroups, App.DeviceLocaleId) :
+                ViewModel.Communication.Groups = ehsStandardGroupIds.Any() ?
+                    await MobileApiContext.CommComplaint.GetEhsCommGroupsAsync(ehsStandardGroupIds, App.DeviceLocaleId) :
                     new List<CommunicationGroup>();
             }
             else

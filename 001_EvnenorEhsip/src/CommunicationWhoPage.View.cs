@@ -15,7 +15,7 @@ namespace Evnenor.Ehsip
         private const string RequiredCircle = "\uF111";
 
         private BindablePicker category;
-        private Entry categoryother;
+        private Entry categoryOther;
         private Button backButton, previewButton, saveDraftButton;
 
         /// <summary>
@@ -35,13 +35,13 @@ namespace Evnenor.Ehsip
             category.SetBinding(Picker.ItemsSourceProperty, "Categories");
             category.SetBinding(Picker.SelectedItemProperty, "Communication.Category", BindingMode.TwoWay);
 
-            categoryother = CreateEntry(StringResources.Placeholder_Other_Category, "Communication.Category_Other", BindingMode.Default, null);
-            categoryother.IsVisible = false;
+            categoryOther = CreateEntry(StringResources.Placeholder_Other_Category, "Communication.Category_Other", BindingMode.Default, null);
+            categoryOther.IsVisible = false;
 
             var categoryField = new StackLayout { Style = GetStaticResource<Style>("FieldStyle") };
             categoryField.Children.Add(CreateFieldHeader(StringResources.Category, 2));
             categoryField.Children.Add(category);
-            categoryField.Children.Add(categoryother);
+            categoryField.Children.Add(categoryOther);
 
             // Inquirer name
             var personField = CreateInquirerField(0, StringResources.Inquirer_Name_Person, null,

@@ -18,17 +18,17 @@ namespace Evnenor.Ehsip
             previewButton.Clicked += PreviewButton_Clicked;
             saveDraftButton.Clicked += SaveDraftButton_Clicked;
             category.SelectedIndexChanged += (s, e) => {
-                categoryother.IsVisible = false;
+                categoryOther.IsVisible = false;
                 // The "other" box shows only while category Id 9 is selected; switching away
                 // clears its text, and switching back restores Category_Other from the
                 // communication.
                 if (ViewModel.Communication.Category.Id == 9)
                 {
-                    categoryother.IsVisible = true;
-                    categoryother.Text = ViewModel.Communication.Category_Other ?? string.Empty;
+                    categoryOther.IsVisible = true;
+                    categoryOther.Text = ViewModel.Communication.Category_Other ?? string.Empty;
                 }
                 else
-                    categoryother.Text = string.Empty;
+                    categoryOther.Text = string.Empty;
             };
         }
 

@@ -32,7 +32,7 @@ namespace Evnenor.Ehsip
 
             // Both layouts dim together while authenticating and are restored to full opacity
             // whichever way it ends.
-            await Task.WhenAll(verbageLayout.FadeTo(0.1), buttonsLayout.FadeTo(0.1));
+            await Task.WhenAll(verbiageLayout.FadeTo(0.1), buttonsLayout.FadeTo(0.1));
 
             bool loggedIn = false;
 
@@ -43,7 +43,7 @@ namespace Evnenor.Ehsip
 
             if (loggedIn)
             {
-                await Task.WhenAll(verbageLayout.FadeTo(1), buttonsLayout.FadeTo(1));
+                await Task.WhenAll(verbiageLayout.FadeTo(1), buttonsLayout.FadeTo(1));
 
                 await ViewModel.GetUserData();
 
@@ -61,7 +61,7 @@ namespace Evnenor.Ehsip
             }
             else
             {
-                await Task.WhenAll(verbageLayout.FadeTo(1), buttonsLayout.FadeTo(1));
+                await Task.WhenAll(verbiageLayout.FadeTo(1), buttonsLayout.FadeTo(1));
             }
 
             loginButton.IsEnabled = true;

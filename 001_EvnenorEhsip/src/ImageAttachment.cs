@@ -39,10 +39,10 @@ namespace Evnenor.Ehsip
         
         private void LoadBase64StringFromStream()
         {
-            using (var _memoryStream = new MemoryStream())
+            using (var memoryStream = new MemoryStream())
             {
-                _stream.CopyTo(_memoryStream);
-                Base64String = Convert.ToBase64String(_memoryStream.ToArray());
+                _stream.CopyTo(memoryStream);
+                Base64String = Convert.ToBase64String(memoryStream.ToArray());
                 // Rewinds after the copy so the image source reads the picture from its start, so
                 // the stream must be seekable.
                 _stream.Seek(0, SeekOrigin.Begin);

@@ -11,7 +11,7 @@ namespace Evnenor.Ehsip
 {
     public partial class LandingPage : LandingPageBase
     {
-        private DashboardHeaderInfoView _view = null;
+        private DashboardHeaderInfoView _headerInfoView = null;
 
         public LandingPage()
         {
@@ -69,7 +69,7 @@ namespace Evnenor.Ehsip
             ConstructPopUpInfoView(ViewModel.HeaderRecords[0].HeaderMetrics[0].Name,
                 ViewModel.HeaderRecords[0].HeaderMetrics[0].Description);
 
-            await _view.FadeTo(1, 250, null);
+            await _headerInfoView.FadeTo(1, 250, null);
         }
 
         private async void Header_Col2_Clicked(object sender, EventArgs e)
@@ -77,7 +77,7 @@ namespace Evnenor.Ehsip
             ConstructPopUpInfoView(ViewModel.HeaderRecords[0].HeaderMetrics[1].Name,
                 ViewModel.HeaderRecords[0].HeaderMetrics[1].Description);
 
-            await _view.FadeTo(1, 250, null);
+            await _headerInfoView.FadeTo(1, 250, null);
         }
 
         private async void Header_Col3_Clicked(object sender, EventArgs e)
@@ -85,29 +85,29 @@ namespace Evnenor.Ehsip
             ConstructPopUpInfoView(ViewModel.HeaderRecords[0].HeaderMetrics[2].Name,
                 ViewModel.HeaderRecords[0].HeaderMetrics[2].Description);
 
-            await _view.FadeTo(1, 250, null);
+            await _headerInfoView.FadeTo(1, 250, null);
         }
 
         public void ConstructPopUpInfoView(string title, string content)
         {
             // Only one info pop-up is kept: any earlier one is removed before building the next,
             // so repeated header taps never stack views.
-            if (_view != null)
+            if (_headerInfoView != null)
             {
-                mainLayout.Children.Remove(_view);
-                _view = null;
+                mainLayout.Children.Remove(_headerInfoView);
+                _headerInfoView = null;
             }
 
             // Starts fully transparent; the header click handler fades it to opaque over 250 ms
             // after it has been added.
-            _view = new DashboardHeaderInfoView(title, content, HeaderInfoCallback)
+            _headerInfoView = new DashboardHeaderInfoView(title, content, HeaderInfoCallback)
             {
                 Opacity = 0
             };
 
             // Sits 20 units in from each side and 70 below the parent top; for a 400×800 parent
             // that gives a 360×480 view.
-            mainLayout.Children.Add(_view,
+            mainLayout.Children.Add(_headerInfoView,
                 Constraint.RelativeToParent((parent) => { return (parent.X + 20); }),
                 Constraint.RelativeToParent((parent) => { return (parent.Y + 70); }),
                 Constraint.RelativeToParent((parent) => { return (parent.Width - 40); }),
@@ -115,7 +115,7 @@ namespace Evnenor.Ehsip
 
             // Forces layout so the relative constraints are measured before the fade-in animation
             // starts.
-            _view.ForceLayout();
+            _headerInfoView.ForceLayout();
         }
 
         /// <summary>
@@ -124,9 +124,9 @@ namespace Evnenor.Ehsip
         /// </summary>
         public async void HeaderInfoCallback(bool result)
         {
-            await _view.FadeTo(0, 250, null);
-            mainLayout.Children.Remove(_view);
-            _view = null;
+            await _headerInfoView.FadeTo(0, 250, null);
+            mainLayout.Children.Remove(_headerInfoView);
+            _headerInfoView = null;
         }
         #endregion
 

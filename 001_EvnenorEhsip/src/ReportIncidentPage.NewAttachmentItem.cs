@@ -7,7 +7,7 @@ namespace Evnenor.Ehsip
         /// <summary>
         /// Builds the add-attachment tile; tapping it runs NewAttachmentItem_Tapped.
         /// </summary>
-        private View LoadDataTemplate()
+        private View CreateNewAttachmentItem()
         {
             var newAttachmentTap = new TapGestureRecognizer();
             newAttachmentTap.Tapped += NewAttachmentItem_Tapped;

@@ -30,7 +30,7 @@ namespace Evnenor.Ehsip
 			InitializeComponent();
 			incidentTypesList.ItemTemplate = new DataTemplate(CreateSelectableItemCell);
 			incidentTypesList.GroupHeaderTemplate = CreateLongNameItemTemplate();
-			BindableLayout.SetItemTemplateSelector(attachments, new AttachmentTemplateSelector { NewAttachmentTemplate = new DataTemplate(LoadDataTemplate), ImageAttachmentTemplate = CreateAttachmentItemTemplate() });
+			BindableLayout.SetItemTemplateSelector(attachments, new AttachmentTemplateSelector { NewAttachmentTemplate = new DataTemplate(CreateNewAttachmentItem), ImageAttachmentTemplate = CreateAttachmentItemTemplate() });
 			Title = StringResources.IR_Report_Incident;
 
 			submitReportView.AssignTapGesture(ReportButton_Clicked);
@@ -253,28 +253,28 @@ namespace Evnenor.Ehsip
 			// The form is dimmed while alerts and the submit are awaited, and restored at the end.
 			await formLayout.FadeTo(0.1);
 
-			var multipleSiteValidatorMsg = string.Empty;
+			var validationMessage = string.Empty;
 
 			_validator.Validate();
 
 			// At least one incident type must be selected.
 			if (ViewModel.IncidentTypes.FirstOrDefault(obj => obj.IsSelected) == null)
 			{
-				multipleSiteValidatorMsg = string.Format(StringResources.IR_Validation_Required, StringResources.IR_Incident_Type);
+				validationMessage = string.Format(StringResources.IR_Validation_Required, StringResources.IR_Incident_Type);
 			}
 
 			if (this.site.SelectedIndex == 1 && cityCountry.SelectedIndex == 0)
 			{
-				multipleSiteValidatorMsg = multipleSiteValidatorMsg + "\n" + string.Format(StringResources.IR_Validation_Required, StringResources.IR_City_Country);
+				validationMessage = validationMessage + "\n" + string.Format(StringResources.IR_Validation_Required, StringResources.IR_City_Country);
 			}
 
 			if ((ViewModel.Incident.Department?.IsOther == true) && string.IsNullOrWhiteSpace(ViewModel.Incident.DepartmentOther))
 			{
-				multipleSiteValidatorMsg = multipleSiteValidatorMsg + "\n" + string.Format(StringResources.IR_Validation_Required, StringResources.IR_Department);
+				validationMessage = validationMessage + "\n" + string.Format(StringResources.IR_Validation_Required, StringResources.IR_Department);
 			}
 
 			// An empty message means none of the manual checks above added an error.
-			if (_validator.IsValid && multipleSiteValidatorMsg == string.Empty)
+			if (_validator.IsValid && validationMessage == string.Empty)
 			{
 
 				//Validate Date and Time
@@ -298,8 +298,8 @@ namespace Evnenor.Ehsip
 			}
 			else
 			{
-				multipleSiteValidatorMsg = multipleSiteValidatorMsg + "\n" + _validator.GetFormattedErrorMessage();
-				await DisplayAlert(StringResources.EHSIP, multipleSiteValidatorMsg, StringResources.IR_OK);
+				validationMessage = validationMessage + "\n" + _validator.GetFormattedErrorMessage();
+				await DisplayAlert(StringResources.EHSIP, validationMessage, StringResources.IR_OK);
 			}
 			await formLayout.FadeTo(1);
 		}

@@ -5,7 +5,7 @@ namespace Evnenor.MobileCore
     /// </summary>
     public interface IMobileApp
     {
-        bool IsNetworkRechable { get; set; }
+        bool IsNetworkReachable { get; set; }
 
         string CryptoPassword { get; }
 

@@ -134,11 +134,11 @@ namespace Evnenor.Ehsip.Storage
 
                     if (App.FileSystem.FileExists(filePath))
                     {
-                        var decryptedContext = CryptoTools.DecryptAes(App.FileSystem.ReadFile(filePath));
+                        var decryptedContent = CryptoTools.DecryptAes(App.FileSystem.ReadFile(filePath));
 
                         // An empty or whitespace file reads as default(T), the same as a missing
                         // file.
-                        result = string.IsNullOrWhiteSpace(decryptedContext) ? default(T) : JsonConvert.DeserializeObject<T>(decryptedContext);
+                        result = string.IsNullOrWhiteSpace(decryptedContent) ? default(T) : JsonConvert.DeserializeObject<T>(decryptedContent);
                     }
                 }
 
@@ -151,11 +151,11 @@ namespace Evnenor.Ehsip.Storage
                 {
                     lock (s_SyncRoot)
                     {
-                        var encryptedContext = CryptoTools.EncryptAes(JsonConvert.SerializeObject(entity));
+                        var encryptedContent = CryptoTools.EncryptAes(JsonConvert.SerializeObject(entity));
                         var fileName = GetStorageFileName(typeof(T).Name);
                         var filePath = Path.Combine(App.FileSystem.PersonalFolderPath, fileName);
 
-                        App.FileSystem.SaveToFile(filePath, encryptedContext);
+                        App.FileSystem.SaveToFile(filePath, encryptedContent);
                     }
                 });
             }
@@ -172,11 +172,11 @@ namespace Evnenor.Ehsip.Storage
 
                     if (App.FileSystem.FileExists(filePath))
                     {
-                        var decryptedContext = CryptoTools.DecryptAes(App.FileSystem.ReadFile(filePath));
+                        var decryptedContent = CryptoTools.DecryptAes(App.FileSystem.ReadFile(filePath));
 
                         // An empty file gives an empty list; a missing file gives null, which
                         // ExecuteCache treats as a cache miss.
-                        results = string.IsNullOrWhiteSpace(decryptedContext) ? new List<T>() : JsonConvert.DeserializeObject<List<T>>(decryptedContext);
+                        results = string.IsNullOrWhiteSpace(decryptedContent) ? new List<T>() : JsonConvert.DeserializeObject<List<T>>(decryptedContent);
                     }
                 }
                 return results;
@@ -188,11 +188,11 @@ namespace Evnenor.Ehsip.Storage
                 {
                     lock (s_SyncRoot)
                     {
-                        var encryptedContext = CryptoTools.EncryptAes(JsonConvert.SerializeObject(values));
+                        var encryptedContent = CryptoTools.EncryptAes(JsonConvert.SerializeObject(values));
                         var fileName = GetStorageFileName(typeof(List<>).Name + (typeof(T).Name));
                         var filePath = Path.Combine(App.FileSystem.PersonalFolderPath, fileName);
 
-                        App.FileSystem.SaveToFile(filePath, encryptedContext);
+                        App.FileSystem.SaveToFile(filePath, encryptedContent);
                     }
                 });
             }

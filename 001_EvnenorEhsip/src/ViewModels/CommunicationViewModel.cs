@@ -173,13 +173,13 @@ namespace Evnenor.Ehsip.ViewModels
 				return;
 
 			// Concerns must be loaded here; unlike the What page this loop has no null check.
-			var selectedConcerns = Concerns;
+			var concerns = Concerns;
 			Communication.Concerns = new List<CommunicationConcern>();
-			for (int i = 0; i < selectedConcerns.Count; i++)
+			for (int i = 0; i < concerns.Count; i++)
 			{
-				if (selectedConcerns[i].IsSelected)
+				if (concerns[i].IsSelected)
 				{
-					Communication.Concerns.Add(selectedConcerns[i].Entity);
+					Communication.Concerns.Add(concerns[i].Entity);
 				}
 			}
 
@@ -214,13 +214,13 @@ namespace Evnenor.Ehsip.ViewModels
 
 			// Selected concerns replace the Communication's list, so deselected ones are dropped
 			// from the saved record.
-			var selectedConcerns = Concerns;
+			var concerns = Concerns;
 			Communication.Concerns = new List<CommunicationConcern>();
-			for (int i = 0; i < selectedConcerns.Count; i++)
+			for (int i = 0; i < concerns.Count; i++)
 			{
-				if (selectedConcerns[i].IsSelected)
+				if (concerns[i].IsSelected)
 				{
-					Communication.Concerns.Add(selectedConcerns[i].Entity);
+					Communication.Concerns.Add(concerns[i].Entity);
 				}
 			}
 

@@ -49,17 +49,17 @@ namespace Evnenor.Ehsip.ViewModels
 			if (IsBusy)
 				return;
 
-			var selectedConcerns = Concerns;
+			var concerns = Concerns;
 			// Concerns are rebuilt only when the selectable list is loaded; otherwise the existing
 			// ones are kept.
-			if (selectedConcerns != null)
+			if (concerns != null)
 			{
 				Communication.Concerns = new List<CommunicationConcern>();
-				for (int i = 0; i < selectedConcerns.Count; i++)
+				for (int i = 0; i < concerns.Count; i++)
 				{
-					if (selectedConcerns[i].IsSelected)
+					if (concerns[i].IsSelected)
 					{
-						Communication.Concerns.Add(selectedConcerns[i].Entity);
+						Communication.Concerns.Add(concerns[i].Entity);
 					}
 				}
 			}
