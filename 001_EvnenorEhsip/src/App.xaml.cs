@@ -224,7 +224,7 @@ namespace Evnenor.Ehsip
         {
             get
             {
-                short LocaleId = 1033; // Default to EN-US status
+                short LocaleId = (short)CultureKind.en_US; // Default to EN-US status
                 string UICulture = CultureInfo.CurrentUICulture.Name;
 
                 // Hyphens become underscores so a culture name such as "fr-CA" can match an enum

@@ -45,7 +45,7 @@ namespace Evnenor.Ehsip
 
             var fieldsStack = new StackLayout
             {
-                BackgroundColor = new Color(1, 1, 1, 1),
+                BackgroundColor = Color.White,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Margin = new Thickness(10, 0, 10, 0),
                 Padding = new Thickness(10, 10, 10, 0),

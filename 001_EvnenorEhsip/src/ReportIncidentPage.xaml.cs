@@ -357,11 +357,11 @@ namespace Evnenor.Ehsip
 
 				// Android asks only for storage here. iOS asks for camera and photos, since the
 				// photo is also saved to the album.
-				if (Device.RuntimePlatform == "Android")
+				if (Device.RuntimePlatform == Device.Android)
 				{
 					PermissionsGranted = await RequestUserPermissionsAsync(Permission.Storage);
 				}
-				else if (Device.RuntimePlatform == "iOS")
+				else if (Device.RuntimePlatform == Device.iOS)
 				{
 					PermissionsGranted = await RequestUserPermissionsAsync(Permission.Camera, Permission.Photos);
 				}
@@ -399,11 +399,11 @@ namespace Evnenor.Ehsip
 			{
 				bool PermissionsGranted = true;
 
-				if (Device.RuntimePlatform == "Android")
+				if (Device.RuntimePlatform == Device.Android)
 				{
 					PermissionsGranted = await RequestUserPermissionsAsync(Permission.Storage);
 				}
-				else if (Device.RuntimePlatform == "iOS")
+				else if (Device.RuntimePlatform == Device.iOS)
 				{
 					PermissionsGranted = await RequestUserPermissionsAsync(Permission.Photos);
 				}

@@ -106,7 +106,7 @@ namespace Evnenor.Ehsip.ViewModels
                 await RunSafe(new Task(() =>
                 {
                     // Get language identifier
-                    short languageId = 1033;
+                    short languageId = (short)CultureKind.en_US;
 
                     var language = CultureInfo.CurrentUICulture.Name;
                     // CultureKind member names use underscores, so "en-US" is looked up as

@@ -32,7 +32,7 @@ namespace Evnenor.Ehsip.ViewModels
 				{
 					// Falls back to 1033 when the UI culture name, with "-" turned into "_", is
 					// not a CultureKind member, so "en-US" is looked up as en_US.
-					short culture = 1033; // en-US
+					short culture = (short)CultureKind.en_US;
 					string currentCultureName = System.Globalization.CultureInfo.CurrentUICulture.Name;
 					if (Enum.IsDefined(typeof(CultureKind), currentCultureName.Replace("-", "_")))
 						culture = (short)(CultureKind)Enum.Parse(typeof(CultureKind), currentCultureName.Replace("-", "_"));

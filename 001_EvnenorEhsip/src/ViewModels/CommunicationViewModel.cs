@@ -49,7 +49,7 @@ namespace Evnenor.Ehsip.ViewModels
 			{
 				await RunSafe(new Task(delegate
 				{
-					short culture = 1033; // en-US
+					short culture = (short)CultureKind.en_US;
 					string currentCultureName = System.Globalization.CultureInfo.CurrentUICulture.Name;
 					// Same culture fallback as elsewhere: 1033 unless the UI culture maps onto a
 					// CultureKind member.

@@ -31,7 +31,7 @@ namespace Evnenor.Ehsip.ViewModels
             await RunSafe(new Task(() =>
             {
                 // Locale id used when the current UI culture has no matching CultureKind member.
-                short localeId = 1033;
+                short localeId = (short)CultureKind.en_US;
 
                 string Culture = CultureInfo.CurrentUICulture.Name;
 

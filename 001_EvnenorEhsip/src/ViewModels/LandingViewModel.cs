@@ -56,7 +56,7 @@ namespace Evnenor.Ehsip.ViewModels
             {
                 await RunSafe(new Task(() =>
                 {
-                    short localeId = 1033;
+                    short localeId = (short)CultureKind.en_US;
 
                     string Culture = CultureInfo.CurrentUICulture.Name;
 
@@ -87,7 +87,7 @@ namespace Evnenor.Ehsip.ViewModels
             {
                 await RunSafe(new Task(() =>
                 {
-                    short localeId = 1033;
+                    short localeId = (short)CultureKind.en_US;
 
                     string Culture = CultureInfo.CurrentUICulture.Name;
 
@@ -99,8 +99,8 @@ namespace Evnenor.Ehsip.ViewModels
                     Status = StringResources.Loading;
 
                     // Runs before the fetches so the display flags are set by the time the records
-                    // arrive; the widget level passed here is always 4.
-                    DisplayConfiguration(localeId, 4);
+                    // arrive; the widget level passed here is always Executive.
+                    DisplayConfiguration(localeId, (byte)WidgetConfiguration.WidgetLevelKind.Executive);
                     HeaderRecords = MobileApiContext.Dashboard.GetHeaderMetricDetailsAsync(localeId).Result;
                     AimRecords = MobileApiContext.Dashboard.GetAIMDivisionMetricsAsync(localeId).Result;
                     ComplaintRecords = MobileApiContext.Dashboard.GetComplaintMetricDetailsAsync(localeId).Result;
@@ -154,11 +154,10 @@ namespace Evnenor.Ehsip.ViewModels
             // Blocks on the call; a null configuration or null Details throws on the next lines.
             WidgetConfiguration = MobileApiContext.Dashboard.GetWidgetConfigurationAsync(localeId, widgetLevel).Result;
 
-            // Widget numbers map to flags: 2 project, 3 incidents, 4 complaints, 6 maturity.
-            DisplayProject = WidgetConfiguration.Details.Any(x => x.Level == widgetLevel && x.Widget == 2 && x.IsSelected == true);
-            DisplayIncidents = WidgetConfiguration.Details.Any(x => x.Level == widgetLevel && x.Widget == 3 && x.IsSelected == true);
-            DisplayComplaints = WidgetConfiguration.Details.Any(x => x.Level == widgetLevel && x.Widget == 4 && x.IsSelected == true);
-            DisplayAIM = WidgetConfiguration.Details.Any(x => x.Level == widgetLevel && x.Widget == 6 && x.IsSelected == true);
+            DisplayProject = WidgetConfiguration.Details.Any(x => x.Level == widgetLevel && x.Widget == (byte)WidgetConfiguration.WidgetKind.Project && x.IsSelected == true);
+            DisplayIncidents = WidgetConfiguration.Details.Any(x => x.Level == widgetLevel && x.Widget == (byte)WidgetConfiguration.WidgetKind.Incident && x.IsSelected == true);
+            DisplayComplaints = WidgetConfiguration.Details.Any(x => x.Level == widgetLevel && x.Widget == (byte)WidgetConfiguration.WidgetKind.Complaints && x.IsSelected == true);
+            DisplayAIM = WidgetConfiguration.Details.Any(x => x.Level == widgetLevel && x.Widget == (byte)WidgetConfiguration.WidgetKind.AIM && x.IsSelected == true);
         }
 
         /// <summary>

@@ -67,14 +67,14 @@ namespace Evnenor.Ehsip.ViewModels
                 deviceToken = EntityManager.GetEntity<DeviceRegistration>().Handle;
 
             // Check for Android and token
-            if (!string.IsNullOrEmpty(deviceToken) && Device.RuntimePlatform == "Android")
+            if (!string.IsNullOrEmpty(deviceToken) && Device.RuntimePlatform == Device.Android)
             {
                 registerForPush = true;
             }
 
             if (registerForPush)
             {
-                MessagingCenter.Send<Application>((Application)App.Current, "RegisteredForNotifications");
+                MessagingCenter.Send<Application>(App.Current, "RegisteredForNotifications");
             }
         }
     }

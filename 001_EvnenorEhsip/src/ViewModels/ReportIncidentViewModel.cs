@@ -51,7 +51,7 @@ namespace Evnenor.Ehsip.ViewModels
                 {
                     // 1033 is the fallback language id when the current UI culture has no
                     // CultureKind member.
-                    Int16 lang = 1033;
+                    Int16 lang = (Int16)CultureKind.en_US;
                     // Culture names use "-" but enum members cannot, so "en-US" is looked up as
                     // "en_US".
                     string cultureName = CultureInfo.CurrentUICulture.Name.Replace("-", "_");

@@ -38,7 +38,7 @@ namespace Evnenor.Ehsip.ViewModels
 					// Read from the encrypted local cache; a null user makes the greeting line
 					// throw inside RunSafe.
 					User user = EntityManager.GetEntity<User>();
-                    Int16 lang = 1033;
+                    Int16 lang = (Int16)CultureKind.en_US;
                     string cultureName = CultureInfo.CurrentUICulture.Name.Replace("-", "_");
                     if (Enum.IsDefined(typeof(CultureKind), cultureName))
                     {
