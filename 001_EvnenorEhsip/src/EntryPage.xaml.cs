@@ -34,12 +34,7 @@ namespace Evnenor.Ehsip
             // whichever way it ends.
             await Task.WhenAll(verbiageLayout.FadeTo(0.1), buttonsLayout.FadeTo(0.1));
 
-            bool loggedIn = false;
-
-            if (!loggedIn)
-            {
-                loggedIn = await ViewModel.Authenticate();
-            }
+            bool loggedIn = await ViewModel.Authenticate();
 
             if (loggedIn)
             {

@@ -35,12 +35,9 @@ namespace Evnenor.Ehsip
         public LandingHeaderCountDownPage(HeaderMetric headerMetric)
             : this()
         {
-            HeaderMetric model = new HeaderMetric();
-            model = headerMetric;
-
-            this.itemId = model.Id;
-            this.fiscalYear = model.FiscalYear;
-            this.ViewModel.Title = model.Name;
+            this.itemId = headerMetric.Id;
+            this.fiscalYear = headerMetric.FiscalYear;
+            this.ViewModel.Title = headerMetric.Name;
 
             // Fire-and-forget; the constructor returns before the records arrive.
             LoadData();

@@ -50,7 +50,7 @@ namespace Evnenor.Ehsip
             Grid.SetRow(checkButton, 0);
             // The IsSelected triggers swap the glyph. The Value is the string "True" or "False"
             // and is matched against the bound boolean, so both states are set explicitly. If the
-            // binding yields neither value, the unchecked glyph set below stays.
+            // binding yields neither value, the unchecked glyph set above stays.
             checkButton.Triggers.Add(new DataTrigger(typeof(Button))
             {
                 Binding = new Binding("IsSelected"),
@@ -140,12 +140,11 @@ namespace Evnenor.Ehsip
                     RowSpacing = 0
                 };
 
-                VisualElement attachmentsElement = this.FindByName<VisualElement>("attachments");
                 // Height and width are both bound to the attachments container width divided by
                 // attachmentsPerRow, which keeps each tile square. For example, a width of 300
                 // with 3 per row gives 100×100 tiles.
-                attachmentItemGrid.SetBinding(VisualElement.HeightRequestProperty, new Binding("Width", BindingMode.Default, (IValueConverter)this.FindResource("divideConverter"), this.FindResource("attachmentsPerRow"), null, attachmentsElement));
-                attachmentItemGrid.SetBinding(VisualElement.WidthRequestProperty, new Binding("Width", BindingMode.Default, (IValueConverter)this.FindResource("divideConverter"), this.FindResource("attachmentsPerRow"), null, attachmentsElement));
+                attachmentItemGrid.SetBinding(VisualElement.HeightRequestProperty, new Binding("Width", BindingMode.Default, (IValueConverter)this.FindResource("divideConverter"), this.FindResource("attachmentsPerRow"), null, attachments));
+                attachmentItemGrid.SetBinding(VisualElement.WidthRequestProperty, new Binding("Width", BindingMode.Default, (IValueConverter)this.FindResource("divideConverter"), this.FindResource("attachmentsPerRow"), null, attachments));
 
                 Image attachmentImage = new Image
                 {

@@ -37,7 +37,7 @@ namespace Evnenor.Ehsip.ViewModels
 					var resultData = MobileApiContext.CommComplaint.CloseWithNoActionAsync(Communication).Result;
 					Communication.Id = resultData.Id;
 					Communication.CreatedBy = resultData.CreatedBy;
-					PrefixId = CommonService.PrefixModuleID(resultData.Id.ToString(), CommonService.CommunicationPrefix); ;
+					PrefixId = CommonService.PrefixModuleID(resultData.Id.ToString(), CommonService.CommunicationPrefix);
 					Communication.PrefixId = PrefixId;
 				}));
 			}

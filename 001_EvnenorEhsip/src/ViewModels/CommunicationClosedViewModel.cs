@@ -57,7 +57,7 @@ namespace Evnenor.Ehsip.ViewModels
 					Communication.CreatedBy = resultData.CreatedBy;
 					// PrefixId is set on the view model first, then copied to the Communication,
 					// so both carry the same displayed identifier.
-					PrefixId = CommonService.PrefixModuleID(resultData.Id.ToString(), CommonService.CommunicationPrefix); ;
+					PrefixId = CommonService.PrefixModuleID(resultData.Id.ToString(), CommonService.CommunicationPrefix);
 					Communication.PrefixId = PrefixId;
 				}));
 			}
