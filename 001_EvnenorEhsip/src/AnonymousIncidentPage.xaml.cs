@@ -73,8 +73,8 @@ namespace Evnenor.Ehsip
             if (ViewModel.IncidentTypes != null)
             {
                 // Sizes the list to show every row, so it needs no scrolling of its own inside the
-                // form's scroll view. For example, 5 types at a row height of 44 give 5 * 44 + 60
-                // = 280.
+                // form's scroll view. For example, 5 types at a row height of 60 give 5 * 60 + 60
+                // = 360.
                 incidentTypesList.HeightRequest = (ViewModel.IncidentTypes.Count * incidentTypesList.RowHeight) + 60;
             }
         }

@@ -203,7 +203,7 @@ namespace Evnenor.Ehsip
 
                 string filepath = Path.Combine(IncidentReportsDir, fileName);
 
-                // Any failure from here on, in serializing, creating the folder or writing the
+                // Any failure, in serializing, creating the folder or writing the
                 // file, is caught below, the uploader is not sent a job and false is returned.
                 System.IO.File.WriteAllText(filepath, JsonContent);
 

@@ -45,7 +45,7 @@ namespace Evnenor.Ehsip
             ViewModel.SetValidatorIndicator();
 
             // Communication data validators
-            // only enable of requireSubmit==true
+            // only once the initial submit has shown the submit button (_isSubmit)
             if (_isSubmit)
             {
                 checkedWhen.IsVisible = ViewModel.ValidatorWhen;

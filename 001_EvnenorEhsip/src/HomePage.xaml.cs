@@ -24,8 +24,8 @@ namespace Evnenor.Ehsip
 				// The index must be stored before the refresh runs so the reload uses the new tab.
 				ViewModel.SelectedTabIndex = ribbon.SelectedIndex;
 				ViewModel.RefreshListCommand.Execute(null);
-				// Index 2 is the city/country tab; indexes 0 and 1 both show Site, matching the
-				// row template's triggers, which switch the column to City.Name only at 2.
+				// Index 2 is the Unassigned tab, whose rows show City/Country; indexes 0 and 1 both
+				// show Site, matching the row template's triggers, which switch to City.Name at 2.
 				siteCityLabel.Text = ribbon.SelectedIndex == 2 ? StringResources.City_Country : StringResources.Site;
 			};
 		}
@@ -34,8 +34,8 @@ namespace Evnenor.Ehsip
 		{
 			base.OnLoaded();
 
-			// IsRefreshing is bound to the list view, so the pull-to-refresh indicator shows while
-			// the initial load runs.
+			// IsRefreshing is bound to the list view's pull-to-refresh indicator. Execute returns
+			// at the load's first await, and the command itself sets IsRefreshing while it loads.
 			ViewModel.IsRefreshing = true;
 			ViewModel.RefreshListCommand.Execute(null);
 			ViewModel.IsRefreshing = false;

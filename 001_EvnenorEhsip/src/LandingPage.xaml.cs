@@ -19,7 +19,7 @@ namespace Evnenor.Ehsip
 
             Title = StringResources.LP_Executive_Level;
 
-            // Item templates built in the page's pieces.
+            // Item templates built in code.
             headerGrid.ItemTemplate = CreateHeaderMetricsTemplate();
             BindableLayout.SetItemTemplate(complaintList, CreateComplaintTemplate());
             BindableLayout.SetItemTemplate(incidentList, new DataTemplate(CreateDivisionItemView));

@@ -20,7 +20,8 @@ namespace Evnenor.Ehsip
     /// <summary>
     /// Static entry point for every backend call. Each call goes through App.MobileClient by custom
     /// API name. Only the calls wrapped in Internal.HandleAuthenticatedApiAsync get a token refresh
-    /// and one retry. The others send whatever token the client currently holds.
+    /// and one retry. The others send whatever token the client currently holds, except
+    /// GetUserIdentity, which checks and refreshes the token first.
     /// </summary>
     public static class MobileApiContext
     {
@@ -67,7 +68,7 @@ namespace Evnenor.Ehsip
         /// <summary>
         /// Retrieve the list of available sites - only active sites are returned
         /// </summary>
-        /// <param name="localeId">Used to determin the Site.SiteName translation</param>
+        /// <param name="localeId">Used to determine the Site.Name translation</param>
         /// <returns></returns>
         private static async Task<List<Site>> SitesGet(short localeId)
         {
@@ -449,7 +450,7 @@ namespace Evnenor.Ehsip
                 // in this class.
                 var endPointName = "CommunicationGetCommGroupsByEhsStandardGroups";
 
-                // the indicated s.EhsStandardGroup.EhsStandardGroupId is a short value
+                // the server takes the EhsStandardGroup ids as short values
                 var short_ehsStandardGroupIds = ehsStandardGroupIds.Select(x => (short)x).ToArray();
 
                 var param = new Dictionary<string, string> { ["localeId"] = localeId.ToString() };

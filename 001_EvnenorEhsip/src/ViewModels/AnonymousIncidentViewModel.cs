@@ -86,8 +86,8 @@ namespace Evnenor.Ehsip.ViewModels
                     Status = StringResources.Loading;
 
                     var captcha = AnonymousApi.IssueCaptcha().Result;
-                    // The stream factory captures captcha, so the image can be read again from the
-                    // same ImageData each time the source is resolved.
+                    // The stream factory hands back captcha.ImageData itself, the same stream on
+                    // every call.
                     this.ImageSource = ImageSource.FromStream(() => captcha.ImageData);
                     this.UniqueId = captcha.UniqueId;
                     // A new captcha invalidates any text typed for the previous one.

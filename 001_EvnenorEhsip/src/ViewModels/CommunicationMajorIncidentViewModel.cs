@@ -5,15 +5,12 @@ using Evnenor.Ehsip.Models;
 namespace Evnenor.Ehsip.ViewModels
 {
 	/// <summary>
-	/// ViewModel class of Major Incident component.
+	/// ViewModel class of Major Incident component: plain bindable state; this view model loads
+	/// nothing itself.
 	/// </summary>
 	public class CommunicationMajorIncidentViewModel : BaseViewModel
 	{
 		#region MODEL
-		/// <summary>
-		/// Plain bindable state for the major incident component; this view model loads nothing
-		/// itself.
-		/// </summary>
 		private string _reasonPhrase;
 
 		private List<User> _regionalManagers;
